@@ -1,0 +1,15 @@
+using EvnoRexCds;
+
+namespace DradeRo
+{
+  /// <summary>
+  /// Summary description for CustomControlListener.
+  /// </summary>
+  public interface CustomControlListener
+  {
+    /// <summary>
+    /// Called with the newly chosen document model.
+    /// </summary>
+    void workTypeChanged(DocumentModel dm);
+  }
+}

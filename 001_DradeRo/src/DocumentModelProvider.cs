@@ -1,0 +1,16 @@
+using System.Xml;
+using EvnoRexCds;
+
+namespace DradeRo
+{
+  /// <summary>
+  /// Summary description for DocumentModelProvider.
+  /// </summary>
+  public interface DocumentModelProvider : Plugin
+  {
+    /// <summary>
+    /// Returns the selected model plus alternatives for the given document.
+    /// </summary>
+    DocumentModels getDocumentModels(ObjectId documentId, XmlDocument cdaDocument);
+  }
+}

@@ -1,0 +1,16 @@
+using System.Xml;
+using EvnoRexCds;
+
+namespace DradeRo
+{
+  /// <summary>
+  /// Summary description for NormalProvider.
+  /// </summary>
+  public interface NormalProvider : Plugin
+  {
+    /// <summary>
+    /// Builds an iterator over normals for the given document.
+    /// </summary>
+    NormalIterator getNormalIterator(ObjectId documentId, XmlDocument cdaDocument);
+  }
+}

@@ -1,0 +1,16 @@
+using System.Xml;
+using EvnoRexCds;
+
+namespace DradeRo
+{
+  /// <summary>
+  /// Summary description for RelatedEntityProvider.
+  /// </summary>
+  public interface RelatedEntityProvider : Plugin
+  {
+    /// <summary>
+    /// Returns an iterator over people related to the given document.
+    /// </summary>
+    RelatedEntityIterator getRelatedEntityIterator(ObjectId documentId, XmlDocument cdaDocument);
+  }
+}

@@ -1,0 +1,35 @@
+using DradeRo;
+using DradaTec;
+using EvnoRexCds;
+
+namespace DradaTec
+{
+    /// <summary>
+    /// Talks to EvnoRexCds server to get a CDS document.
+    /// </summary>
+    public class CdsDocumentProvider : DocumentProvider, Plugin
+    {
+        private ServerAccess serverAccess_;
+
+        /// <summary>
+        /// Credentials must be set before either document request, or serverAccess_ remains null.
+        /// </summary>
+        void Plugin.setCredentials(UserCredentials userCredentials)
+        {
+            serverAccess_ = new ServerAccess(userCredentials);
+        }
+
+        CdsDocumentSet DocumentProvider.getEditingDocument(ObjectId jobId)
+        {
+            JobControl cds = serverAccess_.getJobControl();
+            // A null second argument is passed for both editing and typing documents.
+            return cds.getEditingDocument(jobId, null);
+        }
+
+        CdsDocumentSet DocumentProvider.getTypingDocument(ObjectId jobId)
+        {
+            JobControl cds = serverAccess_.getJobControl();
+            return cds.getTypingDocument(jobId, null);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+using AnyModalCds;
+
+namespace Communicator2 {
+    /// <summary>
+    /// Carries the audio segment index for the streaming events.
+    /// </summary>
+    public class EventArgsInt: EventArgs {
+        public int val;
+        public EventArgsInt(int x) { val = x; }
+    }
+}
