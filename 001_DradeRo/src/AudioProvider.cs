@@ -1,5 +1,5 @@
 using System.IO;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradeRo
 {

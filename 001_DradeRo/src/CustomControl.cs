@@ -1,7 +1,7 @@
 using System.Xml;
 using System.Windows.Forms;
-using EvnoRexCds;
-using EvnoRexEditCtrl2Lib;
+using AnyModalCds;
+using AnyModalEditCtrl2Lib;
 
 namespace DradeRo
 {

@@ -1,5 +1,5 @@
 using System.Collections;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradeRo
 {

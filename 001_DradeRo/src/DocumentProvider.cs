@@ -1,4 +1,4 @@
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradeRo
 {

@@ -1,5 +1,5 @@
 using System.Xml;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradeRo
 {

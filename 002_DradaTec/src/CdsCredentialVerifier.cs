@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using DradeRo;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradaTec
 {

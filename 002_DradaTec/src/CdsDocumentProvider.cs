@@ -1,6 +1,6 @@
 using DradeRo;
 using DradaTec;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradaTec
 {

@@ -1,4 +1,4 @@
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
 using System.Web.Services;
 using System.Web.Services.Protocols;

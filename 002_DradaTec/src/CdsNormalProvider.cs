@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Web.Services.Protocols;
 using System.Web.Services.Description;
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
 
 namespace DradaTec

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using DradeRo;
 using DradaTec;
-using EvnoRexCds;
+using AnyModalCds;
 using System.Web.Services.Protocols;
 
 namespace DradaTec

@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Runtime.Serialization.Formatters.Binary;
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
 
 namespace DradaTec

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DradeRo;
 using DradaTec;
 using System.Xml;
-using EvnoRexEditCtrl2Lib;
+using AnyModalEditCtrl2Lib;
 
 namespace DradaTec
 {

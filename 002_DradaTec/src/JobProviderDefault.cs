@@ -1,6 +1,6 @@
 using System;
 using DradeRo;
-using EvnoRexCds;
+using AnyModalCds;
 using System.Collections;
 using System.Web.Services.Protocols;
 
@@ -123,7 +123,7 @@ namespace DradaTec
             return (DradeRo.Assignment[])(assignmentsForThisMachine.ToArray(typeof(DradeRo.Assignment)));
         }
 
-		public void cancelJob(EvnoRexCds.ObjectId jobId_)
+		public void cancelJob(AnyModalCds.ObjectId jobId_)
 		{
 			string jobId = ObjectIdTools.toString(jobId_);
 			Logging.writeLogLine("calling rejectAssignments(" + getTranscriberObjectId() + ", " + jobId + ")");
@@ -132,12 +132,12 @@ namespace DradaTec
 			assignedJobs_.Remove(jobId);
 		}
 
-		public bool doesOwnJob(EvnoRexCds.ObjectId jobId)
+		public bool doesOwnJob(AnyModalCds.ObjectId jobId)
 		{
 			return verifyAssignment(jobId, false);
 		}
 
-		public bool isJobReadyForSubmit(EvnoRexCds.ObjectId jobId_)
+		public bool isJobReadyForSubmit(AnyModalCds.ObjectId jobId_)
 		{
 			string jobId = ObjectIdTools.toString(jobId_);
 			// The job is dropped from the held set before the final check, so logout will not

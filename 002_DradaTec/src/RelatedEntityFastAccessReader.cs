@@ -5,7 +5,7 @@ using System.Web.Services.Protocols;
 using System.Web.Services.Description;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.GZip;
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
 
 namespace DradaTec

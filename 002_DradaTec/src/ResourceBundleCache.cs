@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
 
 namespace DradaTec

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using DradeRo;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradaTec
 {

@@ -4,7 +4,7 @@ using System.Net;
 using System.Web;
 using ICSharpCode.SharpZipLib.Zip;
 using DradeRo;
-using EvnoRexCds;
+using AnyModalCds;
 
 namespace DradaTec
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Specialized;
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
 using System.Net;
 using System.Web.Services.Protocols;

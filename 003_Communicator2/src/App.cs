@@ -9,7 +9,7 @@ using System.Configuration;
 
 using DradeRo;
 using DradaTec;
-using EvnoRexCds;
+using AnyModalCds;
 
 
 namespace Communicator2
@@ -157,7 +157,7 @@ namespace Communicator2
                     // Cleared before loading, so an exception during loading leaves no path from
                     // an earlier file; it is set only after loadJob returns.
                     loadedFileName_ = null;
-                    EvnoRexCds.ObjectId oid = new EvnoRexCds.ObjectId();
+                    AnyModalCds.ObjectId oid = new AnyModalCds.ObjectId();
                     oid.root = "0";
                     oid.extension = new FileInfo(ofd.FileName).Name;
                     JobEdit job = JobSelectionDialog.createJobEdit(oid, new FileInfo(ofd.FileName).Name, ofd.FileName);
@@ -290,14 +290,14 @@ namespace Communicator2
             string baseName = descFileName.Substring(0, descFileName.LastIndexOf('.'));
             string docFileName = baseName + ".xml";
 
-            EvnoRexCds.ObjectId oid = new EvnoRexCds.ObjectId();
+            AnyModalCds.ObjectId oid = new AnyModalCds.ObjectId();
             oid.root = "0";
             oid.extension = new FileInfo(baseName).Name;
             // The whole .desc text, the list title, becomes the external id.
             return createJobEdit(oid, lj.ToString(), docFileName);
 		}
 
-        public static JobEdit createJobEdit(EvnoRexCds.ObjectId jobId, string externalId, string cdaFileName)
+        public static JobEdit createJobEdit(AnyModalCds.ObjectId jobId, string externalId, string cdaFileName)
         {
             // The name must contain a dot; with none, LastIndexOf gives -1 and Substring throws.
             string baseName = cdaFileName.Substring(0, cdaFileName.LastIndexOf('.'));

@@ -4,9 +4,9 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Windows.Forms;
 using System.Xml;
-using EvnoRexCds;
+using AnyModalCds;
 using DradeRo;
-using EvnoRexEditCtrl2Lib;
+using AnyModalEditCtrl2Lib;
 
 namespace Communicator2
 {

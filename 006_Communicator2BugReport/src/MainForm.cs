@@ -911,15 +911,15 @@ namespace Communicator2BugReport
 
     public class Util
     {
-        public static string cdsObjectId2string(EvnoRexCds.ObjectId id)
+        public static string cdsObjectId2string(AnyModalCds.ObjectId id)
         {
             // Produces "root/extension", the form that string2cdsObjectId reads back.
             return id.root + "/" + id.extension;
         }
 
-        public static EvnoRexCds.ObjectId string2cdsObjectId(string s)
+        public static AnyModalCds.ObjectId string2cdsObjectId(string s)
         {
-            EvnoRexCds.ObjectId v = new EvnoRexCds.ObjectId();
+            AnyModalCds.ObjectId v = new AnyModalCds.ObjectId();
 
             int i = s.IndexOf("/");
             // The string must hold exactly one slash. "a/b" gives root "a" and extension "b",

@@ -1,0 +1,59 @@
+using System;
+using AnyModalCds;
+using Xunit;
+
+namespace Tests
+{
+    public class AnyModalCdsTests
+    {
+        [Fact]
+        public void ObjectIdToolsSplitsAtFirstSlashAndValidatesRoot()
+        {
+            ObjectId id = ObjectIdTools.construct("1.2/a/b");
+            Assert.Equal("1.2", id.root);
+            Assert.Equal("a/b", id.extension);
+            Assert.Null(ObjectIdTools.construct("1.2").extension);
+            Assert.Null(ObjectIdTools.construct("/x").root);
+            Assert.Equal("1.2/", ObjectIdTools.toString(ObjectIdTools.construct("1.2")));
+            Assert.Equal("", ObjectIdTools.construct(ObjectIdTools.toString(ObjectIdTools.construct("1.2"))).extension);
+            Assert.Null(ObjectIdTools.construct((string)null));
+            Assert.Null(ObjectIdTools.toString(null));
+            Assert.Throws<ArgumentException>(() => ObjectIdTools.construct("1.a/x"));
+            Assert.Throws<ArgumentException>(() => ObjectIdTools.construct(".1", "x"));
+
+            Assert.True(ObjectIdTools.isValidRoot("1.2.840"));
+            Assert.False(ObjectIdTools.isValidRoot(""));
+            Assert.False(ObjectIdTools.isValidRoot(null));
+            Assert.False(ObjectIdTools.isValidRoot("1.2."));
+            Assert.False(ObjectIdTools.isValidRoot("1.x"));
+        }
+
+        private static Time T(string s) { Time t = new Time(); t.time = s; return t; }
+
+        [Fact]
+        public void TimeOrdersAcrossLayouts()
+        {
+            Assert.True(T("200601021030+0100") < T("200601021031+0100"));
+            Assert.True(T("20060102103000+0100") == T("200601021030+0100"));
+            Assert.True(T("20060102103001+0100") > T("200601021030+0100"));
+            Assert.True(T("20060102103000.123+0100") > T("20060102103000.122+0100"));
+            // local clock fields first, the offset last
+            Assert.True(T("200601021030-0500") < T("200601021030+0100"));
+            Assert.True(T("200601021029+0900") < T("200601021030-0500"));
+            Assert.True(T("200601021030+0100") != T("200601021030+0200"));
+            Assert.True(T("200601021030+0100") <= T("200601021030+0100"));
+        }
+
+        [Fact]
+        public void DocumentModelContentAcceptsXmlAndRefusesGarbage()
+        {
+            DocumentModel dm = new DocumentModel();
+            dm.content = "<documentModel><section name='A'/></documentModel>";
+            Assert.StartsWith("<documentModel>", dm.content);
+            Assert.Throws<ArgumentException>(() => dm.content = "not a model <");
+            Assert.StartsWith("<documentModel>", dm.content);
+            dm.content = "  ";
+            Assert.Equal("  ", dm.content);
+        }
+    }
+}
