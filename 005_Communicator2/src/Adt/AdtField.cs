@@ -1,7 +1,4 @@
 using System;
-using IXDEVAN.Adt;
-using IXDEVAN.Adt.Hl7.Datatypes;
-using IXDEVAN.Util;
 using System.Xml;
 
 namespace Communicator2.Adt
