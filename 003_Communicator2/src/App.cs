@@ -38,7 +38,7 @@ namespace Communicator2
             }
             
             Logging.writeLogLine("Communicator2 version " + AboutDlg.getVersionNumber());
-            Logging.writeLogLine(LogLvl.LOG_STATS, "application started", null, null);
+            Logging.writeLogLine(LogLvl.Event, "application started", null, null);
             
             if (crashLogCopy != null) {
                 Logging.writeLogLine("copied crash log to " + crashLogCopy);
@@ -391,7 +391,7 @@ namespace Communicator2
             jobEdit.setNormalIterator(new LegacyDirectoryNormalIterator("examples"));
 
             // we don't want some of the counts to be wrong
-            jobEdit.setState(JobEdit.State.submittable);
+            jobEdit.setState(JobEdit.State.DownloadComplete);
             jobEdit.setFinalEditedDocumentSet(null);
 
             // we don't want stale auto-save stuff in this lesson, get rid of it

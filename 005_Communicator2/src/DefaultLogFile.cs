@@ -9,7 +9,7 @@ namespace Communicator2 {
 
 		private static StreamWriter logWriter_;
 
-		private static string getLogFileName() {
+		internal static string getLogFileName() {
 			string fileName = Util.getTmpFileRoot()+"logs/log.txt";
 			Util.createParentDirs(fileName);
 			return fileName;

@@ -421,7 +421,7 @@ namespace Communicator2
               // are stopped.
               if (!isStatJobMode || desiredUnfinishedJobN_ == 0) {
 
-                loggingNoRepeat.writeLogLine(LogLvl.Info
+                loggingNoRepeat.writeLogLine(LogLvl.Event
                   , "successfully prefetched "
                   + unfinishedJobs_.Count + " job" + (unfinishedJobs_.Count == 1 ? "" : "s"), null);
                 // Cleared under the same lock startPrefetchingIfNecessary uses, so a new thread

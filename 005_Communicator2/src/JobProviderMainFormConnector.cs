@@ -184,7 +184,7 @@ public class JobProviderMainFormConnector
 						jobEdit.getState() != JobEdit.State.Downloading &&
 						jobEdit.getState() != JobEdit.State.DownloadComplete &&
 						jobEdit.getState() != JobEdit.State.DownloadingAudio &&
-						jobEdit.getState() != JobEdit.State.Editing) {
+						jobEdit.getState() != JobEdit.State.DownloadComplete) {
 					Logging.writeLogLine("reloadJobsAfterCrash: unknown job state " +
 							jobEdit.getState().ToString() + 
 							" for " + Util.cdsObjectId2string(jobEdit.getJobStatus().jobId));

@@ -190,7 +190,7 @@ namespace Communicator2
 			if (!didLogLossOfNetworkConnection_)
 			{
 				networkConnectionStatus_ = hasInternetConnection()?"temporarily lost connection to CDS server":"no internet connection";
-				Logging.writeLogLine(Logging.LogLvl.Event, networkConnectionStatus_, null, ex);
+				Logging.writeLogLine(LogLvl.Event, networkConnectionStatus_, null, ex);
 				didLogLossOfNetworkConnection_=true;
 			}
 		}
@@ -200,7 +200,7 @@ namespace Communicator2
 			if (didLogLossOfNetworkConnection_)
 			{
 				networkConnectionStatus_ = "network connection restored";
-				Logging.writeLogLine(Logging.LogLvl.Event, networkConnectionStatus_, null, null);
+				Logging.writeLogLine(LogLvl.Event, networkConnectionStatus_, null, null);
 				didLogLossOfNetworkConnection_=false;
 			}
 		}
