@@ -1,7 +1,7 @@
 // Stand-in for the Windows Forms wrapper of the ActiveX document editor (AxAnyModalEditCtrl2Lib,
 // the AxHost that aximp makes). GetOcx gives the stand-in editor of CdsEditorCtrl.cs, and a
-// read-only text box inside shows the visible document's text. Mono's AxHost cannot create its
-// window, so the window members run Control's own implementation instead.
+// read-only rich text box inside shows the visible document's text. Mono's AxHost cannot create
+// its window, so the window members run Control's own implementation instead.
 using System;
 using System.Drawing;
 using System.Reflection;
@@ -13,7 +13,7 @@ namespace AxAnyModalEditCtrl2Lib
 {
 	public class AxCdsEditorCtrl : AxHost {
 		private CdsEditorCtrl ocx_ = new CdsEditorCtrl();
-		private TextBox view_ = new TextBox();
+		private RichTextBox view_ = new RichTextBox();
 
 		public event EventHandler CursorChangedEvent;
 		public event _ICdsEditorEvents_KeyDownEventHandler KeyDownEvent;
@@ -23,9 +23,7 @@ namespace AxAnyModalEditCtrl2Lib
 		public event _ICdsEditorEvents_ConceptsDisplayedEventHandler ConceptsDisplayed { add { } remove { } }
 
 		public AxCdsEditorCtrl() : base("00000000-0000-0000-0000-000000000000") {
-			view_.Multiline = true;
 			view_.ReadOnly = true;
-			view_.ScrollBars = ScrollBars.Vertical;
 			view_.Dock = DockStyle.Fill;
 			view_.KeyDown += new KeyEventHandler(view__KeyDown);
 			Controls.Add(view_);
@@ -48,7 +46,7 @@ namespace AxAnyModalEditCtrl2Lib
 
 		private void ocx__Changed(object sender, EventArgs e) {
 			view_.Lines = ocx_.visibleText().Split('\n');
-			if(ocx_.fontSize_>0) {
+			if(ocx_.fontSize_>0 && view_.Font.Size!=ocx_.fontSize_) {
 				view_.Font = new Font(view_.Font.FontFamily, ocx_.fontSize_);
 			}
 			if(CursorChangedEvent!=null) {
@@ -65,7 +63,10 @@ namespace AxAnyModalEditCtrl2Lib
 		private static Action<Control> createHandle_ = (Action<Control>)controlMethod("CreateHandle", typeof(Action<Control>));
 		private static Action<Control, EventArgs> onHandleCreated_ = (Action<Control, EventArgs>)controlMethod("OnHandleCreated", typeof(Action<Control, EventArgs>));
 		private static Action<Control, bool> setVisibleCore_ = (Action<Control, bool>)controlMethod("SetVisibleCore", typeof(Action<Control, bool>));
-		private static Func<Control, Rectangle, SizeF, BoundsSpecified, Rectangle> getScaledBounds_ = (Func<Control, Rectangle, SizeF, BoundsSpecified, Rectangle>)controlMethod("GetScaledBounds", typeof(Func<Control, Rectangle, SizeF, BoundsSpecified, Rectangle>));
+		private delegate void WndProcCall(Control control, ref Message m);
+		private static WndProcCall wndProc_ = (WndProcCall)controlMethod("WndProc", typeof(WndProcCall));
+		private delegate Rectangle ScaledBoundsCall(Control control, Rectangle bounds, SizeF factor, BoundsSpecified specified);
+		private static ScaledBoundsCall getScaledBounds_ = (ScaledBoundsCall)controlMethod("GetScaledBounds", typeof(ScaledBoundsCall));
 
 		private static Delegate controlMethod(string name, Type delegateType) {
 			MethodInfo method = typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
@@ -96,10 +97,13 @@ namespace AxAnyModalEditCtrl2Lib
 		protected override Rectangle GetScaledBounds(Rectangle bounds, SizeF factor, BoundsSpecified specified) {
 			return getScaledBounds_(this, bounds, factor, specified);
 		}
+		protected override void WndProc(ref Message m) {
+			wndProc_(this, ref m);
+		}
 		protected override void OnLostFocus(EventArgs e) {
 		}
 		/// <summary>
-		/// Focus goes on to the text box, where the keys are handled.
+		/// Focus goes on to the rich text box, where the keys are handled.
 		/// </summary>
 		protected override void OnGotFocus(EventArgs e) {
 			base.OnGotFocus(e);

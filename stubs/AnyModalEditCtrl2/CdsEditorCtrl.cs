@@ -6,7 +6,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -220,12 +219,11 @@ namespace AnyModalEditCtrl2Lib
 		}
 		/// <summary>
 		/// A copy of the visible selection; its pointers move it, and Select makes it visible.
+		/// Without a document it is in an empty one.
 		/// </summary>
 		public ITextRange GetVisibleSelection() {
-			if(documents_.Count==0) {
-				throw new InvalidOperationException("no document loaded");
-			}
-			return new TextRange(this, visibleDocument(), selectionBegin_, selectionEnd_);
+			EditorDocument doc = documents_.Count==0 ? new EditorDocument(new XmlDocument(), this) : visibleDocument();
+			return new TextRange(this, doc, selectionBegin_, selectionEnd_);
 		}
 
 		public void Undo() {
@@ -352,14 +350,10 @@ namespace AnyModalEditCtrl2Lib
 	}
 
 	/// <summary>
-	/// Stand-in for the editor's script engine: it keeps the registered objects, and has no
-	/// script language to run a script in.
+	/// Stand-in for the editor's script engine, which has no script language to run a script in.
 	/// </summary>
 	public class ScriptEngineClass : IScriptEngine {
-		private Hashtable objects_ = new Hashtable();
-
 		public void registerObject(string name, object obj) {
-			objects_[name] = obj;
 		}
 		public void executeScript(string script) {
 		}

@@ -21,6 +21,7 @@ namespace AnyModalEditCtrl2Lib
 		// The text and where each text node starts in it, kept until the XML changes.
 		private ArrayList segments_;
 		private int[] starts_;
+		private ArrayList titleStarts_;
 		private string text_;
 
 		internal EditorDocument(XmlDocument xml, CdsEditorCtrl owner) {
@@ -123,13 +124,23 @@ namespace AnyModalEditCtrl2Lib
 				collect(body(), segments_);
 			}
 			starts_ = new int[segments_.Count];
+			titleStarts_ = new ArrayList();
 			StringBuilder text = new StringBuilder();
+			XmlNode lastBlock = null;
 			for(int i=0; i!=segments_.Count; ++i) {
-				if(i>0 && block((XmlNode)segments_[i])!=block((XmlNode)segments_[i-1])) {
-					text.Append('\n');
+				XmlText node = (XmlText)segments_[i];
+				// Empty text nodes are left where they are, between lines.
+				if(node.Length>0 && block(node)!=lastBlock) {
+					if(lastBlock!=null) {
+						text.Append('\n');
+					}
+					lastBlock = block(node);
+					if(lastBlock.LocalName=="title" && lastBlock.ParentNode.LocalName=="section") {
+						titleStarts_.Add(text.Length);
+					}
 				}
 				starts_[i] = text.Length;
-				text.Append(((XmlText)segments_[i]).Value);
+				text.Append(node.Value);
 			}
 			text_ = text.ToString();
 		}
@@ -154,14 +165,7 @@ namespace AnyModalEditCtrl2Lib
 		/// </summary>
 		internal ArrayList sectionTitleStarts() {
 			update();
-			ArrayList result = new ArrayList();
-			for(int i=0; i!=segments_.Count; ++i) {
-				XmlNode title = block((XmlNode)segments_[i]);
-				if(title.LocalName=="title" && title.ParentNode.LocalName=="section" && (i==0 || block((XmlNode)segments_[i-1])!=title)) {
-					result.Add(starts_[i]);
-				}
-			}
-			return result;
+			return titleStarts_;
 		}
 
 		/// <summary>

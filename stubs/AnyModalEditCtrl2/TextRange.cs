@@ -314,14 +314,12 @@ namespace AnyModalEditCtrl2Lib
 			replace("", false);
 		}
 		/// <summary>
-		/// Deletes from the range's begin to the begin of the next word, or to the end.
+		/// Deletes from the range's begin to the end of the word after the range's end.
 		/// </summary>
 		public void DeleteRightWord() {
 			begin_.pos_ = first();
 			end_.pos_ = last();
-			if(!end_.MoveToNextWordBegin()) {
-				end_.MoveToEndOfDocument();
-			}
+			end_.MoveToNextWordEnd();
 			replace("", false);
 		}
 		public void InsertTable(int rows, int columns, string style) {
