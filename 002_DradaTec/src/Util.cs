@@ -28,7 +28,7 @@ namespace DradaTec {
       lock (exeDirLock_) {
         if (exeDir_==null) {
           // Worked out once under the lock and then reused for the life of the process.
-          exeDir_=Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+          exeDir_=AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
         }
 
         return exeDir_;

@@ -37,16 +37,14 @@ namespace Communicator2
                 }
                 timeAtLastLetterKeyPress = timeNow;
                 
-                // BinarySearch returns ~insertionIndex when there is no match. For example, a miss
-                // at insertion point 3 returns -4, and negating gives 4, one past the insertion
-                // point. The step below moves it back when the typed text sorts before that item.
+                // BinarySearch returns ~insertionIndex when there is no match, and the insertion
+                // point is the first item after the typed text. For example, a miss at insertion
+                // point 3 returns -4, and ~ gives 3 again.
                 int idx = ArrayList.Adapter(Items).BinarySearch(typedText, new CaseInsensitiveComparer());
                 if (idx < 0)
-                    idx = -idx;
+                    idx = ~idx;
                 if (0 <= idx && idx < Items.Count)
                 {
-                    if (idx > 0 && new CaseInsensitiveComparer().Compare((object)typedText, Items[idx]) < 0)
-                        idx -= 1;
                     SelectedIndex = idx;
                 }
                 // The key is always marked handled, even when nothing matched, so the default

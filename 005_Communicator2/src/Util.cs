@@ -292,7 +292,7 @@ namespace Communicator2
             lock (exeDirLock_)
             {
                 if (exeDir_ == null)
-                    exeDir_ = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+                    exeDir_ = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar);
                 return exeDir_;
             }
         }
