@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Communicator2 {
 
 	/// <summary>
-	/// Shows the session log as written so far, read-only, scrolled to its last line.
+	/// Shows the session log as written so far, read-only.
 	/// </summary>
 	public class LogViewDlg : Form {
 		public LogViewDlg() {
@@ -25,7 +25,6 @@ namespace Communicator2 {
 				}
 				logTextBox.Lines = (string[])lines.ToArray(typeof(string));
 			}
-			logTextBox.Select(logTextBox.TextLength, 0);
 			Controls.Add(logTextBox);
 			Text = "Session Log";
 			StartPosition = FormStartPosition.CenterParent;
