@@ -51,7 +51,7 @@ namespace Communicator2
 			}
 			// A customer-specific file such as "name_Customer.xml" is used only when the customer
 			// name is a valid file name and the file exists.
-			string customerUiFileName = Util.getExeDir() + "\\" + combineFileNameWithCustomerName(uiFileName, customerName);
+			string customerUiFileName = Util.getExeDir() + "\\" + combineFileNameWithCustomerName(uiFileName_, customerName);
 			if(customerName.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) == -1 &&
 				System.IO.File.Exists(customerUiFileName)) {
 				uiFileName = customerUiFileName;

@@ -124,6 +124,9 @@ namespace Communicator2
          // Required for Windows Form Designer support
          //
          InitializeComponent();
+         designedSize_ = ClientSize;
+         foreach (Control control in Controls)
+            designedBounds_[control] = control.Bounds;
 
          doc = new XmlDocument();
          this.listboxDocRcps.SelectionChanged += new System.EventHandler(listboxDocRcps_SelectionChanged);
@@ -168,6 +171,32 @@ namespace Communicator2
       }
 
       private RelatedEntityRole[] allRoles_;
+
+      private System.Drawing.Size designedSize_;
+      private Hashtable designedBounds_ = new Hashtable();
+
+      /// <summary>
+      /// Keeps every child at its designed distances from the edges it is anchored to. Mono moves
+      /// no hidden anchored child when this control is resized, and the controls that only some
+      /// layouts show would stay behind at their designed places.
+      /// </summary>
+      protected override void OnLayout(LayoutEventArgs e) {
+         base.OnLayout(e);
+         int dw = ClientSize.Width - designedSize_.Width, dh = ClientSize.Height - designedSize_.Height;
+         foreach (Control control in Controls) {
+            // Nothing is recorded yet while InitializeComponent lays the children out.
+            if (!designedBounds_.Contains(control))
+               continue;
+            System.Drawing.Rectangle bounds = (System.Drawing.Rectangle)designedBounds_[control];
+            if ((control.Anchor & AnchorStyles.Right) != 0) {
+               if ((control.Anchor & AnchorStyles.Left) != 0) bounds.Width += dw; else bounds.X += dw;
+            }
+            if ((control.Anchor & AnchorStyles.Bottom) != 0) {
+               if ((control.Anchor & AnchorStyles.Top) != 0) bounds.Height += dh; else bounds.Y += dh;
+            }
+            control.Bounds = bounds;
+         }
+      }
 
       // quick and dirty
       private void fillRoleComboBoxWithRemainingRoles(RelatedEntity currentRcp, ArrayList allRcps) {
@@ -253,7 +282,7 @@ namespace Communicator2
          bool rcpsSelected = selectedIndex != -1;
          RelatedEntityRole role = (RelatedEntityRole)comboBoxRole.SelectedItem;
          listboxDocRcps.Visible = uiLayout != UiLayout.lookupRcp;
-         listboxDbRcps.Visible = !listboxDocRcps.Visible;
+         listboxDbRcps.Visible = uiLayout == UiLayout.lookupRcp;
          comboBoxRole.Enabled = uiLayout == UiLayout.showAndEditRcps && rcpsSelected;
          textBoxName.Enabled = uiLayout == UiLayout.showAndEditRcps && rcpsSelected;
          // The address row is shown only for a copy recipient being edited, or during lookup,
