@@ -183,18 +183,18 @@ namespace CdsServer
 				return;
 			}
 			XmlSerializer[] serializers = getSerializers(method);
-			object[] arguments = (object[])serializers[0].Deserialize(reader);
 			object result;
 			try
 			{
+				object[] arguments = (object[])serializers[0].Deserialize(reader);
 				lock (folder_)
 				{
 					result = method.Invoke(service, arguments);
 				}
 			}
-			catch (TargetInvocationException e)
+			catch (Exception e)
 			{
-				writeSoap(context, null, null, e.InnerException.Message);
+				writeSoap(context, null, null, (e is TargetInvocationException ? e.InnerException : e).Message);
 				return;
 			}
 			writeSoap(context, serializers[1], method.ReturnType == typeof(void) ? new object[0] : new object[] { result }, null);

@@ -53,13 +53,13 @@ namespace CdsServer
 		}
 
 		/// <summary>
-		/// The job whose name or external id is given; null when there is none.
+		/// The job whose id, name or external id is given; null when there is none.
 		/// </summary>
 		public ObjectId getJobId(string jobIdString)
 		{
 			foreach (string name in folder_.listNames())
 			{
-				if (name == jobIdString || folder_.getStatus(name).externalId == jobIdString) return ObjectIdTools.construct("0", name);
+				if ("0/" + name == jobIdString || name == jobIdString || folder_.getStatus(name).externalId == jobIdString) return ObjectIdTools.construct("0", name);
 			}
 			return null;
 		}
