@@ -162,6 +162,10 @@ namespace Tests
             Assert.Equal("1 Main St, Springfield", john.address);
             Assert.Equal("1.2/77", john.objectId);
             Assert.Null(entities.nextEntity());
+
+            // the downloads gave their connections back, and a second time the bundle is cached
+            entities = plugin<RelatedEntityProvider>(new CdsRelatedEntityProvider()).getRelatedEntityIterator(ObjectIdTools.construct("1/a"), cda());
+            Assert.Equal("Smith", entities.nextEntity().Last);
         }
 
         [Fact]

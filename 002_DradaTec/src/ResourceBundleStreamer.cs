@@ -72,6 +72,8 @@ namespace DradaTec
 					} catch (Exception ex) {
 						Logging.writeLogLine(ex); //gobble
 					} finally {
+						// Under Mono the connection stays taken until the response is closed.
+						downloadStream_.stopDownload();
 						downloadStream_.Close();
 						// Clearing the stream makes the next call start on the next bundle.
 						downloadStream_ = null;
