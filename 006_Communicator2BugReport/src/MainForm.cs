@@ -71,17 +71,17 @@ namespace Communicator2BugReport
             JobEditFilter[] other = new JobEditFilter[]
             {
                 new JobEditFilterState("submit failed", 
-                         JobEdit.State.SUBMIT_FAILED),
+                         JobEdit.State.SubmitFailed),
                 new JobEditFilterState("submitting",
-                         JobEdit.State.SUBMITTING),
+                         JobEdit.State.Submitting),
                 new JobEditFilterState("submitted",
-                         JobEdit.State.SUBMITTED),
+                         JobEdit.State.Submitted),
                 new JobEditFilterState("edit complete",
-                         JobEdit.State.EDIT_COMPLETE),
+                         JobEdit.State.EditComplete),
                 new JobEditFilterState("discarded",
-                         JobEdit.State.DISCARDED),
+                         JobEdit.State.Discarded),
                 new JobEditFilterState("download failed",
-                         JobEdit.State.DOWNLOAD_FAILED)
+                         JobEdit.State.DownloadFailed)
                 };
             foreach (JobEditFilter filter in other)
             {
