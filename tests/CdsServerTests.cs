@@ -40,15 +40,24 @@ namespace Tests
             // bundles are kept by id beside the exe; a fresh cache makes the client download them
             if (Directory.Exists(DradaTec.Util.getExeDir() + "/resourceCache")) Directory.Delete(DradaTec.Util.getExeDir() + "/resourceCache", true);
 
+            server_ = startServer(Path.Combine(root_, "jobs"));
+        }
+
+        /// <summary>
+        /// The stand-in server on a free loopback port for alice:secret, the plug-ins pointed at it.
+        /// </summary>
+        internal static CdsServer.Server startServer(string jobsFolder)
+        {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             Hashtable users = new Hashtable();
             users["alice"] = "secret";
-            server_ = new CdsServer.Server(port, Path.Combine(root_, "jobs"), users);
-            server_.start();
+            CdsServer.Server server = new CdsServer.Server(port, jobsFolder, users);
+            server.start();
             ServerAccess.setCdsEndpoint("http://127.0.0.1:" + port + "/cds/", "demo");
+            return server;
         }
 
         public void Dispose()

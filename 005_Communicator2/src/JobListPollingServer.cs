@@ -306,7 +306,9 @@ namespace Communicator2
         jobsToCancel = unfinishedJobs_;
 
         unfinishedJobs_ = new ArrayList();
-        unfinishedJobs_.Add(currentJob);
+        if (currentJob != null) { // with no job open, every unfinished job is cancelled
+          unfinishedJobs_.Add(currentJob);
+        }
         jobsToCancel.Remove(currentJob);
       }
 

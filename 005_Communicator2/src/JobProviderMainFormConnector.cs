@@ -53,6 +53,8 @@ public class JobProviderMainFormConnector
 		catch (Exception ex) {
 			Logging.writeLogLine("reloadJobsForResubmit failed:" + ex.ToString());
 		}
+		// The job list polls once the close option starts it; the default gets more jobs.
+		setCloseOption(closeOption_);
 	}
 
 	public void setPrefetchJobN(int prefetchJobN)
@@ -549,6 +551,7 @@ public class JobProviderMainFormConnector
 			}
 			if (tag == "Resubmit") {
 				resubmitJobs(resubmittableJobs_);
+				resubmittableJobs_ = new ArrayList();
 			}
 			if (tag == "GetMoreJobs") {
 				setCloseOption(CloseOption.getMoreJobs);

@@ -21,7 +21,7 @@ namespace Communicator2
         // A relative assembly name is resolved against the executable's directory, not the current
         // working directory.
         string assemblyPath = Path.IsPathRooted(location.assemblyName) ? location.assemblyName :
-        Util.getExeDir() + '\\' + location.assemblyName;
+        Path.Combine(Util.getExeDir(), location.assemblyName);
         // attempt to load an old-style assembled callout
         Assembly assembly = Assembly.LoadFile(assemblyPath);
         classInstance = assembly.GetType(location.className);

@@ -235,13 +235,15 @@ namespace Communicator2
         }
 
         /// <summary>
-        /// Throws for every type name, so only records that need no type binding can be read.
+        /// Throws for every type name but Int32, which Mono binds for the document count, so only
+        /// records that need no other type binding can be read.
         /// </summary>
         private class NoTypesSerializationBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName,
                 string typeName)
             {
+                if (typeName == typeof(int).FullName) return typeof(int);
                 throw new SerializationException("unexpected type in document set: " + typeName);
             }
         }

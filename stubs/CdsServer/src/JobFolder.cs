@@ -112,13 +112,23 @@ namespace CdsServer
 		}
 
 		/// <summary>
+		/// A STAT job has a &lt;name&gt;.stat file.
+		/// </summary>
+		public bool isStat(string name)
+		{
+			return File.Exists(file(name, ".stat"));
+		}
+
+		/// <summary>
 		/// The open jobs the transcriber holds, topped up with free ones, which become theirs, up to
-		/// count jobs in name order.
+		/// count jobs, STAT jobs first, each in name order.
 		/// </summary>
 		public string[] assign(string transcriber, int count)
 		{
 			ArrayList result = new ArrayList();
-			foreach (string name in listNames())
+			string[] names = listNames();
+			Array.Sort(names, delegate(string a, string b) { return isStat(a) != isStat(b) ? (isStat(a) ? -1 : 1) : string.CompareOrdinal(a, b); });
+			foreach (string name in names)
 			{
 				string assignee = getAssignee(name);
 				if (transcriber == null || result.Count >= count) break;

@@ -102,6 +102,7 @@ namespace CdsServer
 				result[i] = new WireAssignment();
 				result[i].SRTSProviderJobID = jobIds[i];
 				result[i].role = "SREditor";
+				result[i].STAT = folder_.isStat(folder_.getName(ObjectIdTools.construct(jobIds[i])));
 			}
 			return result;
 		}
