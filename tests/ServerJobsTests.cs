@@ -143,10 +143,11 @@ namespace Tests
             // What the server-mode start does behind the expiry check.
             PluginCache.setCredentials(alice_);
             MainForm form = new MainForm(alice_);
-            form.Show();
             System.Windows.Forms.Timer answers = answering(form, "Yes", "Resubmit", "OK");
             JobProvider provider = (JobProvider)PluginLoader.getInstance(PluginLoader.parseLocationString("DradaTec.dll#DradaTec.JobProviderDefault"), alice_);
-            new JobProviderMainFormConnector(provider, form);
+            JobProviderMainFormConnector connector = new JobProviderMainFormConnector(provider, form);
+            form.Show();
+            connector.setCloseOption(JobProviderMainFormConnector.CloseOption.getMoreJobs);
             try
             {
                 // the crashed job is offered again and resubmitted, then the first job opens with one prefetched

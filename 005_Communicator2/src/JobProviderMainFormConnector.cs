@@ -53,8 +53,6 @@ public class JobProviderMainFormConnector
 		catch (Exception ex) {
 			Logging.writeLogLine("reloadJobsForResubmit failed:" + ex.ToString());
 		}
-		// The job list polls once the close option starts it; the default gets more jobs.
-		setCloseOption(closeOption_);
 	}
 
 	public void setPrefetchJobN(int prefetchJobN)
