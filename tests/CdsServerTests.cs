@@ -57,7 +57,7 @@ namespace Tests
             Directory.Delete(root_, true);
         }
 
-        private void write(string path, string text)
+        internal void write(string path, string text)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root_, path)));
             File.WriteAllText(Path.Combine(root_, path), text);
@@ -67,13 +67,13 @@ namespace Tests
 
         private string read(string job) { return File.ReadAllText(Path.Combine(root_, "jobs", job)); }
 
-        private static T plugin<T>(T plugin, string password = "secret")
+        internal static T plugin<T>(T plugin, string password = "secret")
         {
             ((Plugin)plugin).setCredentials(new UserCredentials("alice", password));
             return plugin;
         }
 
-        private static XmlDocument cda()
+        internal static XmlDocument cda()
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(CDA);

@@ -57,7 +57,15 @@ namespace Communicator2
 			bool finishThreadHousekeeping = true;
 			try 
 			{
-				form = new MainForm(null);
+				// A JobProvider plug-in named in App.config (assembly.dll#Class) runs server mode
+				// instead of lesson mode.
+				string jobProvider = ConfigurationSettings.AppSettings["JobProvider"];
+				form = jobProvider == null ? new MainForm(null) : startServerMode(jobProvider);
+				if (form == null) {
+					// the login was cancelled
+					DefaultLogFile.closeAndRenameLogFile();
+					return;
+				}
                 form.setAutoCapSpacesAfterPeriod(2);
                 try {
                     form.loadScreenLocation();
@@ -90,7 +98,10 @@ namespace Communicator2
 				}
 
 				// Inserted at position 0 so File is the first menu.
-				mainMenu.Items.Insert(0, fileMenu_);
+				// In server mode JobProviderMainFormConnector has put its own File menu there.
+				if (jobProvider == null) {
+					mainMenu.Items.Insert(0, fileMenu_);
+				}
 
 				System.Windows.Forms.Application.Run(form);
 
@@ -99,7 +110,11 @@ namespace Communicator2
 				try 
 				{                                                
 					form.saveScreenLocation();
-					JobEdit.deleteOldCachedData();
+					if (connector_ != null) {
+						connector_.deleteOldCachedData();
+					} else {
+						JobEdit.deleteOldCachedData();
+					}
                     DefaultLogFile.deleteOldLogs();
 				} 
 				catch (Exception ex) 
@@ -120,6 +135,32 @@ namespace Communicator2
             }
         }
 
+        /// <summary>
+        /// Server mode: the user logs in with ServerAccessConfigDialog, which hands the credentials
+        /// to PluginCache, and the configured JobProvider feeds the main window through
+        /// JobProviderMainFormConnector, which adds the File menu. Job downloads start once the
+        /// window is shown. Null when the login is cancelled.
+        /// </summary>
+        private static MainForm startServerMode(string jobProvider)
+        {
+            ServerAccessConfigDialog loginDialog = new ServerAccessConfigDialog();
+            if (loginDialog.ShowDialog() != DialogResult.OK) {
+                return null;
+            }
+            UserCredentials userCredentials = loginDialog.getUserCredentials();
+            MainForm mainForm = new MainForm(userCredentials);
+            connector_ = new JobProviderMainFormConnector(
+                (JobProvider)PluginLoader.getInstance(PluginLoader.parseLocationString(jobProvider), userCredentials), mainForm);
+            mainForm.Shown += new EventHandler(mainForm_Shown);
+            return mainForm;
+        }
+
+        private static void mainForm_Shown(object sender, EventArgs e)
+        {
+            connector_.setCloseOption(JobProviderMainFormConnector.CloseOption.getMoreJobs);
+        }
+
+        private static JobProviderMainFormConnector connector_;
         private static string loadedFileName_ = null;
 
         private static void commandOpenLesson_Click(object sender, EventArgs e)

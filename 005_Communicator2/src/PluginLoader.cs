@@ -20,8 +20,10 @@ namespace Communicator2
 
         // A relative assembly name is resolved against the executable's directory, not the current
         // working directory.
+        // Joined with the platform's separator, the path of an assembly the client has loaded
+        // already is the same, so LoadFile gives that copy, with its statics.
         string assemblyPath = Path.IsPathRooted(location.assemblyName) ? location.assemblyName :
-        Util.getExeDir() + '\\' + location.assemblyName;
+        Path.Combine(Util.getExeDir(), location.assemblyName);
         // attempt to load an old-style assembled callout
         Assembly assembly = Assembly.LoadFile(assemblyPath);
         classInstance = assembly.GetType(location.className);
