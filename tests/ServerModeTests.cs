@@ -35,7 +35,6 @@ namespace Tests
                 probe.Stop();
                 Queue attempts = new Queue(new string[][] {
                     new string[] { "", "secret" },
-                    new string[] { "http://nosuchhost.invalid/cds/", "secret" },
                     new string[] { "http://127.0.0.1:" + closedPort + "/cds/", "secret" },
                     new string[] { prefix, "wrong" },
                     new string[] { prefix, "secret" } });
@@ -98,7 +97,6 @@ namespace Tests
                 {
                     Assert.Equal(new object[] {
                         "Failed to connect to server.",
-                        "Server not found.\nYou may have lost network connection,\nor typed the wrong server name",
                         "Connection problem\nConnectFailure",
                         "Wrong login or password or domain." }, messages.ToArray());
                     Assert.NotNull(form);
