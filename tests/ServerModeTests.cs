@@ -40,6 +40,9 @@ namespace Tests
                     new string[] { prefix, "secret" } });
                 ArrayList messages = new ArrayList();
                 File.Delete(CONFIG);
+                // no job left on this machine by another run is offered for resubmission
+                FieldInfo localRoot = typeof(Communicator2.Util).GetField("tmpFileRoot_", BindingFlags.Static | BindingFlags.NonPublic);
+                localRoot.SetValue(null, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/");
 
                 // plays the user: fills in the login dialog and presses OK, reads and closes each message
                 Timer user = new Timer();
@@ -116,6 +119,7 @@ namespace Tests
                     if (form != null)
                         form.Dispose();
                     File.Delete(CONFIG);
+                    localRoot.SetValue(null, null);
                 }
             }
         }
