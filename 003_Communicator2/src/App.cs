@@ -386,8 +386,8 @@ namespace Communicator2
                 }
             }
 
-            // This path is relative, so it resolves against the current working directory, unlike
-            // the jobs folder, which is taken from the exe directory.
+            // "examples" is a customer name: the normals are the normals_examples folder beside the
+            // exe, like the jobs folder.
             jobEdit.setNormalIterator(new LegacyDirectoryNormalIterator("examples"));
 
             // we don't want some of the counts to be wrong

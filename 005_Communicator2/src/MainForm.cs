@@ -250,6 +250,8 @@ namespace Communicator2 {
 			ToolStripControlHost replacement = new ToolStripControlHost(control);
 			// AutoSize is off so the Size given to the hosted control before the call is kept.
 			replacement.AutoSize = false;
+			// Mono lays a hosted control out at its preferred size whatever AutoSize says.
+			control.MinimumSize = control.Size;
 			// The key is the designer Name of the placeholder label. If it is missing, IndexOfKey
 			// returns -1 and RemoveAt throws. The replacement takes the same position.
 			int index = mainToolStrip.Items.IndexOfKey(stripItemKey);
@@ -1188,8 +1190,8 @@ namespace Communicator2 {
 			Help.ShowHelp(this, getHelpFile());
 		}
 		private string getHelpFile() {
-			// The help file is looked up in the directory of the running process's main module.
-			return Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName)+"\\AnyModalClient.chm";
+			// The help file is looked up beside the exe.
+			return Util.getExeDir()+"\\AnyModalClient.chm";
 		}
 		#endregion
 

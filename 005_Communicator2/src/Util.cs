@@ -235,13 +235,15 @@ namespace Communicator2
         }
 
         /// <summary>
-        /// Throws for every type name, so only records that need no type binding can be read.
+        /// Throws for every type name but int's, so only records of strings and ints can be read.
         /// </summary>
         private class NoTypesSerializationBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName,
                 string typeName)
             {
+                // Mono's formatter asks for the type of a boxed int as well.
+                if (typeName == "System.Int32") return typeof(int);
                 throw new SerializationException("unexpected type in document set: " + typeName);
             }
         }
