@@ -32,9 +32,9 @@ namespace Communicator2 {
 			keyTextBox_.ReadOnly = true;
 			keyTextBox_.KeyDown += new KeyEventHandler(keyTextBox__KeyDown);
 			Controls.Add(keyTextBox_);
-			addButton("Assign", 264, 276).Click += new EventHandler(assignButton_Click);
-			addButton("Remove", 352, 276).Click += new EventHandler(removeButton_Click);
-			Button closeButton = addButton("Close", 352, 308);
+			UI.ControlUtil.addButton(this, "Assign", 264, 276, 80, DialogResult.None).Click += new EventHandler(assignButton_Click);
+			UI.ControlUtil.addButton(this, "Remove", 352, 276, 80, DialogResult.None).Click += new EventHandler(removeButton_Click);
+			Button closeButton = UI.ControlUtil.addButton(this, "Close", 352, 308, 80, DialogResult.None);
 			closeButton.DialogResult = DialogResult.OK;
 			CancelButton = closeButton;
 			Text = "Customize Shortcuts";
@@ -75,14 +75,6 @@ namespace Communicator2 {
 				Keys keys = ((ToolStripMenuItem)items_[i]).ShortcutKeys;
 				commandListBox_.Items[i] = names_[i] + (keys == Keys.None ? "" : "    " + keysConverter_.ConvertToString(keys));
 			}
-		}
-
-		private Button addButton(string text, int x, int y) {
-			Button button = new Button();
-			button.SetBounds(x, y, 80, 24);
-			button.Text = text;
-			Controls.Add(button);
-			return button;
 		}
 
 		private void keyTextBox__KeyDown(object sender, KeyEventArgs e) {

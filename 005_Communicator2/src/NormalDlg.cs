@@ -18,8 +18,8 @@ namespace Communicator2 {
 			normalListBox_.SetBounds(8, 8, 344, 238);
 			normalListBox_.DoubleClick += new EventHandler(normalListBox__DoubleClick);
 			Controls.Add(normalListBox_);
-			AcceptButton = addButton("OK", 8, DialogResult.OK);
-			CancelButton = addButton("Cancel", 184, DialogResult.Cancel);
+			AcceptButton = UI.ControlUtil.addButton(this, "OK", 8, 256, 168, DialogResult.OK);
+			CancelButton = UI.ControlUtil.addButton(this, "Cancel", 184, 256, 168, DialogResult.Cancel);
 			Text = "Insert Normal";
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = MinimizeBox = false;
@@ -52,15 +52,6 @@ namespace Communicator2 {
 				throw new Exception("no normal selected");
 			}
 			return normalIterator_.getNormalNodeForName((string)normalListBox_.SelectedItem);
-		}
-
-		private Button addButton(string text, int x, DialogResult result) {
-			Button button = new Button();
-			button.SetBounds(x, 256, 168, 24);
-			button.Text = text;
-			button.DialogResult = result;
-			Controls.Add(button);
-			return button;
 		}
 
 		private void normalListBox__DoubleClick(object sender, EventArgs e) {

@@ -44,11 +44,11 @@ namespace Communicator2 {
 			footpedalLabel_.SetBounds(8, y_ + 4, 250, 20);
 			footpedalLabel_.Text = "Footpedal: " + footpedal_.getSelectedFootpedalName();
 			Controls.Add(footpedalLabel_);
-			Button selectButton = addButton("Select...", 262, DialogResult.None);
+			Button selectButton = UI.ControlUtil.addButton(this, "Select...", 262, y_, 80, DialogResult.None);
 			selectButton.Click += new EventHandler(selectButton_Click);
 			y_ += 40;
-			AcceptButton = addButton("OK", 182, DialogResult.OK);
-			CancelButton = addButton("Cancel", 262, DialogResult.Cancel);
+			AcceptButton = UI.ControlUtil.addButton(this, "OK", 182, y_, 80, DialogResult.OK);
+			CancelButton = UI.ControlUtil.addButton(this, "Cancel", 262, y_, 80, DialogResult.Cancel);
 
 			Text = "Options";
 			FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -123,15 +123,6 @@ namespace Communicator2 {
 			controls_[name] = control;
 			Controls.Add(control);
 			y_ += 26;
-		}
-
-		private Button addButton(string text, int x, DialogResult result) {
-			Button button = new Button();
-			button.SetBounds(x, y_, 80, 24);
-			button.Text = text;
-			button.DialogResult = result;
-			Controls.Add(button);
-			return button;
 		}
 
 		private void selectButton_Click(object sender, EventArgs e) {

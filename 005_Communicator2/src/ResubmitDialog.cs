@@ -24,8 +24,8 @@ namespace Communicator2 {
 				jobListBox_.Items.Add(job, job.isSelected);
 			}
 			Controls.Add(jobListBox_);
-			AcceptButton = addButton("Resubmit", 8, DialogResult.OK);
-			CancelButton = addButton("Cancel", 184, DialogResult.Cancel);
+			AcceptButton = UI.ControlUtil.addButton(this, "Resubmit", 8, 256, 168, DialogResult.OK);
+			CancelButton = UI.ControlUtil.addButton(this, "Cancel", 184, 256, 168, DialogResult.Cancel);
 			Text = "Resubmit Jobs";
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = MinimizeBox = false;
@@ -38,15 +38,6 @@ namespace Communicator2 {
 				jobs_[i].isSelected = jobListBox_.GetItemChecked(i);
 			}
 			return jobs_;
-		}
-
-		private Button addButton(string text, int x, DialogResult result) {
-			Button button = new Button();
-			button.SetBounds(x, 256, 168, 24);
-			button.Text = text;
-			button.DialogResult = result;
-			Controls.Add(button);
-			return button;
 		}
 	}
 }

@@ -32,10 +32,10 @@ namespace Communicator2 {
 			addTextBox("Password", passwordTextBox_, null);
 			passwordTextBox_.UseSystemPasswordChar = true;
 			y_ += 8;
-			Button okButton = addButton("OK", 182, DialogResult.None);
+			Button okButton = UI.ControlUtil.addButton(this, "OK", 182, y_, 80, DialogResult.None);
 			okButton.Click += new EventHandler(okButton_Click);
 			AcceptButton = okButton;
-			CancelButton = addButton("Cancel", 262, DialogResult.Cancel);
+			CancelButton = UI.ControlUtil.addButton(this, "Cancel", 262, y_, 80, DialogResult.Cancel);
 
 			Text = "Login";
 			FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -60,15 +60,6 @@ namespace Communicator2 {
 			textBox.Text = value;
 			Controls.Add(textBox);
 			y_ += 26;
-		}
-
-		private Button addButton(string text, int x, DialogResult result) {
-			Button button = new Button();
-			button.SetBounds(x, y_, 80, 24);
-			button.Text = text;
-			button.DialogResult = result;
-			Controls.Add(button);
-			return button;
 		}
 
 		private void okButton_Click(object sender, EventArgs e) {

@@ -18,6 +18,17 @@ namespace Communicator2.UI
             genericTextFormat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
         }
 
+        ///<summary>Adds a button with the given text, bounds (height 24) and dialog result to parent.</summary>
+        public static Button addButton(Control parent, string text, int x, int y, int width, DialogResult result)
+        {
+            Button button = new Button();
+            button.SetBounds(x, y, width, 24);
+            button.Text = text;
+            button.DialogResult = result;
+            parent.Controls.Add(button);
+            return button;
+        }
+
         ///<summary>Return the minimal bounding box that holds this control's contents.</summary>
         public static Size getControlPreferredSize(Control control)
         {
