@@ -263,7 +263,8 @@ namespace Tests
 
             // a job being submitted is not taken again while the server still lists it
             list.submitJob(b, null);
-            Assert.IsType<JobUpload>(transfers.getTransfers()[0]);
+            // (the list's own prefetch thread may have queued a request for assignments beside it)
+            Assert.Single(transfers.getTransfers().ToArray(), delegate(object t) { return t is JobUpload; });
             Assert.Same(a, list.getHighestPrioJob());
             poll(list, transfers, provider, "b", "c");
             Assert.Equal("c", list.getHighestPrioJob().getJobStatus().jobId.extension);
