@@ -486,6 +486,40 @@ namespace Tests
             Assert.Matches("^emitted [1-9][0-9]* words in [0-9.]+ milliseconds\nThat's [0-9]+words/min$", (string)answered_[1]);
         }
 
+        /// <summary>
+        /// A key press as the window system hands it to the focused editor view: the key, then its
+        /// character.
+        /// </summary>
+        private static void press(Control view, Keys key, char c)
+        {
+            MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+            wndProc.Invoke(view, new object[] { Message.Create(view.Handle, 0x100, (IntPtr)key, IntPtr.Zero) });
+            wndProc.Invoke(view, new object[] { Message.Create(view.Handle, 0x102, (IntPtr)c, IntPtr.Zero) });
+        }
+
+        [Fact]
+        public void KeysGivenToTheEditorGoIntoTheSubmittedDocumentAtTheCaret()
+        {
+            openLesson();
+            TextBoxBase view = (TextBoxBase)form_.getAxEditorCtrl().Controls[0];
+            // The caret put after "pressure.", as a click there does.
+            view.Select(view.Text.IndexOf("pressure.") + 9, 0);
+            foreach (char c in " zebrx")
+                press(view, (Keys)char.ToUpper(c), c);
+            press(view, Keys.Back, '\b');
+            press(view, Keys.A, 'a');
+            Assert.Equal(view.Text.IndexOf("zebra") + 5, view.SelectionStart);
+            try
+            {
+                file("commandSubmit_Click");
+                Assert.Contains("her blood pressure. zebra</text>", File.ReadAllText(jobs_ + "lesson1.edited.xml"));
+            }
+            finally
+            {
+                File.Delete(jobs_ + "lesson1.edited.xml");
+            }
+        }
+
         [Fact]
         public void AudioIsTheFirstOfWavSpxWmaAndDocumentModelsAreNumberedFromOneWithoutGaps()
         {

@@ -1,7 +1,9 @@
 // Stand-in for the Windows Forms wrapper of the ActiveX document editor (AxAnyModalEditCtrl2Lib,
 // the AxHost that aximp makes). GetOcx gives the stand-in editor of CdsEditorCtrl.cs, and a
-// read-only rich text box inside shows the visible document's text. Mono's AxHost cannot create
-// its window, so the window members run Control's own implementation instead.
+// rich text box inside shows the visible document's text with the editor's selection. The rich
+// text box moves the caret; the keys that edit go to the editor, which changes the document.
+// Mono's AxHost cannot create its window, so the window members run Control's own implementation
+// instead.
 using System;
 using System.Drawing;
 using System.Reflection;
@@ -14,6 +16,8 @@ namespace AxAnyModalEditCtrl2Lib
 	public class AxCdsEditorCtrl : AxHost {
 		private CdsEditorCtrl ocx_ = new CdsEditorCtrl();
 		private RichTextBox view_ = new RichTextBox();
+		// Set while the view takes the editor's text and selection, which are then not handed back.
+		private bool showing_;
 
 		public event EventHandler CursorChangedEvent;
 		public event _ICdsEditorEvents_KeyDownEventHandler KeyDownEvent;
@@ -23,9 +27,10 @@ namespace AxAnyModalEditCtrl2Lib
 		public event _ICdsEditorEvents_ConceptsDisplayedEventHandler ConceptsDisplayed { add { } remove { } }
 
 		public AxCdsEditorCtrl() : base("00000000-0000-0000-0000-000000000000") {
-			view_.ReadOnly = true;
 			view_.Dock = DockStyle.Fill;
 			view_.KeyDown += new KeyEventHandler(view__KeyDown);
+			view_.KeyPress += new KeyPressEventHandler(view__KeyPress);
+			view_.SelectionChanged += new EventHandler(view__SelectionChanged);
 			Controls.Add(view_);
 			ocx_.Changed += new EventHandler(ocx__Changed);
 		}
@@ -45,17 +50,83 @@ namespace AxAnyModalEditCtrl2Lib
 		}
 
 		private void ocx__Changed(object sender, EventArgs e) {
-			view_.Lines = ocx_.visibleText().Split('\n');
+			showing_ = true;
+			if(view_.Text!=ocx_.visibleText()) {
+				view_.Text = ocx_.visibleText();
+			}
 			if(ocx_.fontSize_>0 && view_.Font.Size!=ocx_.fontSize_) {
 				view_.Font = new Font(view_.Font.FontFamily, ocx_.fontSize_);
 			}
+			if(view_.SelectionStart!=ocx_.selectionBegin_ || view_.SelectionLength!=ocx_.selectionEnd_-ocx_.selectionBegin_) {
+				view_.Select(ocx_.selectionBegin_, ocx_.selectionEnd_-ocx_.selectionBegin_);
+			}
+			showing_ = false;
 			if(CursorChangedEvent!=null) {
 				CursorChangedEvent(this, EventArgs.Empty);
 			}
 		}
+		/// <summary>
+		/// A click or a caret key of the view moves the editor's selection.
+		/// </summary>
+		private void view__SelectionChanged(object sender, EventArgs e) {
+			if(!showing_) {
+				ocx_.selectVisible(view_.SelectionStart, view_.SelectionStart+view_.SelectionLength);
+			}
+		}
+		/// <summary>
+		/// The view keeps the caret keys; the others are the editor's, which edits with the keys
+		/// of its default handler unless that is disabled.
+		/// </summary>
 		private void view__KeyDown(object sender, KeyEventArgs e) {
 			if(KeyDownEvent!=null) {
 				KeyDownEvent(this, new _ICdsEditorEvents_KeyDownEvent());
+			}
+			if(e.KeyCode>=Keys.PageUp && e.KeyCode<=Keys.Down) {
+				return;
+			}
+			e.Handled = true;
+			e.SuppressKeyPress = ocx_.DisableDefaultEditKeyHandler || editKey(e.KeyData);
+		}
+		private bool editKey(Keys keys) {
+			if(keys==Keys.Back) {
+				ITextRange selection = ocx_.GetVisibleSelection();
+				if(selection.GetText().Length==0) {
+					selection.GetBegin().MoveToPrevChar();
+				}
+				selection.InsertText("");
+			} else if(keys==Keys.Delete) {
+				ocx_.Delete();
+			} else if(keys==(Keys.Control|Keys.Z)) {
+				ocx_.Undo();
+			} else if(keys==(Keys.Control|Keys.Y)) {
+				ocx_.Redo();
+			} else if(keys==(Keys.Control|Keys.X)) {
+				ocx_.Cut();
+			} else if(keys==(Keys.Control|Keys.C)) {
+				ocx_.Copy();
+			} else if(keys==(Keys.Control|Keys.V)) {
+				ocx_.Paste();
+			} else if(keys==(Keys.Control|Keys.A)) {
+				ocx_.SelectAll();
+			} else {
+				return false;
+			}
+			return true;
+		}
+		/// <summary>
+		/// Mono may give the focus to a container around the editor, as when the window is
+		/// activated again, and the container does not pass it on: the view takes it.
+		/// </summary>
+		private void parent_GotFocus(object sender, EventArgs e) {
+			view_.Focus();
+		}
+		/// <summary>
+		/// A typed character replaces the selection; Enter breaks the line.
+		/// </summary>
+		private void view__KeyPress(object sender, KeyPressEventArgs e) {
+			e.Handled = true;
+			if(e.KeyChar=='\r' || e.KeyChar>=' ') {
+				ocx_.GetVisibleSelection().InsertText(e.KeyChar=='\r' ? "\n" : e.KeyChar.ToString());
 			}
 		}
 
@@ -90,6 +161,9 @@ namespace AxAnyModalEditCtrl2Lib
 		}
 		protected override void OnHandleCreated(EventArgs e) {
 			onHandleCreated_(this, e);
+			for(Control parent = Parent; parent!=null; parent = parent.Parent) {
+				parent.GotFocus += new EventHandler(parent_GotFocus);
+			}
 		}
 		protected override void SetVisibleCore(bool value) {
 			setVisibleCore_(this, value);

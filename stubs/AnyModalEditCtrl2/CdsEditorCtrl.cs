@@ -15,8 +15,8 @@ namespace AnyModalEditCtrl2Lib
 	internal class CdsEditorCtrl : ICdsEditorCtrl, CdsEditorDocumentSet {
 		private ArrayList documents_ = new ArrayList();
 		private int visible_;
-		private int selectionBegin_;
-		private int selectionEnd_;
+		internal int selectionBegin_;
+		internal int selectionEnd_;
 		private bool dirty_;
 		// Entries are { document index, document XML } from before each change.
 		private ArrayList undo_ = new ArrayList();
@@ -101,6 +101,9 @@ namespace AnyModalEditCtrl2Lib
 				selectionEnd_ = end;
 				changed();
 			}
+		}
+		internal void selectVisible(int begin, int end) {
+			select(visibleDocument(), begin, end);
 		}
 		private EditorDocument visibleDocument() {
 			return documents_.Count==0 ? null : (EditorDocument)documents_[visible_];
