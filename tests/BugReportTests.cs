@@ -146,11 +146,16 @@ namespace Tests
             {
                 form.Show();
                 ListBox local = (ListBox) find(form, "listBoxLocalJobs");
-                foreach (object j in local.Items)
+                // Attached twice, each time from the list the filter reloaded: it is packed once.
+                foreach (string state in new string[] { "submitted", "all" })
                 {
-                    if (j.ToString() == "1.2.3/7") { local.SelectedItem = j; }
+                    filter(form, state);
+                    foreach (object j in local.Items)
+                    {
+                        if (j.ToString() == "1.2.3/7") { local.SelectedItem = j; }
+                    }
+                    ((Button) find(form, "buttonAdd")).PerformClick();
                 }
-                ((Button) find(form, "buttonAdd")).PerformClick();
                 using (Timer timer = supplySavePath(zip))
                 {
                     ((ToolStripMenuItem) form.MainMenuStrip.Items[0]).DropDownItems[0].PerformClick();

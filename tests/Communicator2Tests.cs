@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Communicator2;
 using Microsoft.Win32;
 using Xunit;
@@ -200,6 +201,29 @@ namespace Tests
                 key.Close();
                 File.Delete(fileName);
             }
+        }
+
+        [Fact]
+        public void RelatedEntityDlgCancelRestoresAndShowsTheRecipientsOfTheLastOk()
+        {
+            string recipient = "<informationRecipient><intendedRecipient><informationRecipient><name><family>{0}</family><given/><suffix/></name>" +
+                "</informationRecipient><id root='1.2' extension='{0}'/></intendedRecipient></informationRecipient>";
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<informationRecipients>" + string.Format(recipient, "Lee") + string.Format(recipient, "Smith") + "</informationRecipients>");
+            RelatedEntityDlg dlg = new RelatedEntityDlg();
+            dlg.setDocEntities(doc.DocumentElement);
+            dlg.Show();
+            ListBox recipients = (ListBox)dlg.Controls["DocumentListBox"];
+            // Each Cancel brings back the list of the last OK, not only the first.
+            for (int i = 0; i != 2; ++i)
+            {
+                recipients.SelectedIndex = 0;
+                ((Button)dlg.Controls["RemoveButton"]).PerformClick();
+                ((Button)dlg.Controls["cancelButton"]).PerformClick();
+                Assert.Equal(new object[] { "Lee , ", "Smith , " }, new ArrayList(recipients.Items).ToArray());
+                Assert.Equal(2, dlg.getDocEntities().ChildNodes.Count);
+            }
+            dlg.Close();
         }
 
         [Fact]

@@ -273,6 +273,32 @@ namespace Tests
         }
 
         [Fact]
+        public void SubmitWritesBesideTheLoadedLessonAfterAnotherWasChosenAndCancelled()
+        {
+            File.WriteAllText(jobs_ + "zz10.desc", "Lesson 10: Discharge");
+            try
+            {
+                openLesson();
+                answer_ = delegate(Form dialog) {
+                    ((ListBox)dialog.Controls["JobListBox"]).SelectedIndex = 1;
+                    dialog.DialogResult = DialogResult.Cancel;
+                    return true;
+                };
+                file("commandOpenLesson_Click");
+                answer_ = null;
+                file("commandSubmit_Click");
+                Assert.True(File.Exists(jobs_ + "lesson1.edited.xml"));
+                Assert.False(File.Exists(jobs_ + "zz10.edited.xml"));
+            }
+            finally
+            {
+                File.Delete(jobs_ + "zz10.desc");
+                File.Delete(jobs_ + "zz10.edited.xml");
+                File.Delete(jobs_ + "lesson1.edited.xml");
+            }
+        }
+
+        [Fact]
         public void EditingCommandsOfTheMenusAndToolbarChangeTheDocumentAndFindSelectsText()
         {
             openLesson();
@@ -559,13 +585,18 @@ namespace Tests
         }
 
         /// <summary>
-        /// The window's size is set after the constructor's try, so App.Main loads the location again.
+        /// The window's size is set after the constructor's try, so App.Main loads the location again;
+        /// the bounds are those of the shown window.
         /// </summary>
         private static Rectangle restoredBounds()
         {
             MainForm form = new MainForm(null);
             form.loadScreenLocation();
-            return form.DesktopBounds;
+            form.Show();
+            Application.DoEvents();
+            Rectangle bounds = form.DesktopBounds;
+            form.Close();
+            return bounds;
         }
 
         [Fact]

@@ -442,11 +442,9 @@ namespace Communicator2
 
         public void saveSelectedJob(JobEdit jobEdit)
         {
-            // Uses the dialog's current selection, so this writes beside the right lesson only
-            // while the list selection still matches the loaded job.
-            LocalJob lj = (LocalJob)JobListBox.SelectedItem;
-            string descFileName = lj.getTxtFileName();
-            string baseName = descFileName.Substring(0, descFileName.LastIndexOf('.'));
+            // Writes beside the loaded lesson, whose object id extension is its base name in the
+            // jobs folder, whatever the list shows now.
+            string baseName = Util.getExeDir() + @"\jobs\" + jobEdit.getJobStatus().jobId.extension;
             for (int i = 0; i != jobEdit.getFinalEditedDocumentSet().documents.Length; ++i)
             {
                 // The first document goes to "<base>.edited.xml", later ones to

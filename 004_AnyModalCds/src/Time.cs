@@ -47,7 +47,7 @@ namespace AnyModalCds {
 					sec = 0;
 					}
 				if (addSubSecMask > 0) {
-					subsec = Convert.ToInt16(tStr.Substring(15, addSubSecMask - 1));
+					subsec = Convert.ToInt32(tStr.Substring(15, addSubSecMask - 1).PadRight(9, '0'));
 					}
 				else {
 					subsec = 0;

@@ -42,6 +42,7 @@ namespace Communicator2
 					y = mainScreenBounds.Y;
 				}
 
+				form.StartPosition = FormStartPosition.Manual;
 				form.DesktopBounds = new Rectangle(x, y, width, height);
 			}
 		}

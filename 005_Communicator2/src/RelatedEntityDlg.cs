@@ -411,7 +411,8 @@ namespace Communicator2
         private void cancelButton_Click(object sender, EventArgs e)
         {
             // This reverts to the list as it was at the last OK or setDocEntities.
-            documentEntities = lastDocumentEntities;
+            documentEntities = lastDocumentEntities.Clone();
+            updateDocumentListBox();
         }
         private string entityNode2text(XmlNode nameNode, XmlNode addrNode)
         {

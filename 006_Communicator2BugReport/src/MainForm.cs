@@ -1,6 +1,7 @@
 using System;
 using Communicator2;
 using System.IO;
+using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
@@ -748,9 +749,9 @@ namespace Communicator2BugReport
                 // selected, job is null and nothing is added.
                 JobEdit job = (JobEdit) listBoxLocalJobs.SelectedItem;
 
-                // This check stops the same job from being attached twice.
+                // This check stops the same job, by its job folder, from being attached twice.
                 if ((job != null) &&
-                    (!listBoxBugReport.Items.Contains(job)))
+                    (!listBoxBugReport.Items.Cast<JobEdit>().Any(attached => attached.getTmpFileRoot() == job.getTmpFileRoot())))
                 {
                     listBoxBugReport.Items.Add(job);
                 }
