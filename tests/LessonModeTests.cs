@@ -319,6 +319,9 @@ namespace Tests
             PlaybackSpeedSlider speedSlider = (PlaybackSpeedSlider)hosted(typeof(PlaybackSpeedSlider));
             Assert.Equal(new Size(50, 21), speedSlider.Size);
             Assert.Equal(new Size(150, 24), hosted(typeof(PlaybackTimeCtrl)).Size);
+            // Mono draws a label's text only when a whole line of its font fits in it.
+            foreach (Control child in hosted(typeof(PlaybackTimeCtrl)).Controls)
+                Assert.True(child.Font.Height <= child.Height, child.Name);
             float speed = speedSlider.getSpeed();
             command("PlayFaster");
             Assert.Equal(speed * 1.15f, audio.PlaybackSpeed);

@@ -252,6 +252,9 @@ namespace Communicator2 {
 			replacement.AutoSize = false;
 			// Mono lays a hosted control out at its preferred size whatever AutoSize says.
 			control.MinimumSize = control.Size;
+			// Mono gives a hosted control the toolbar's font, whose line is taller than the time
+			// control's labels, and a label draws no line that it cannot show whole.
+			control.Font = Control.DefaultFont;
 			// The key is the designer Name of the placeholder label. If it is missing, IndexOfKey
 			// returns -1 and RemoveAt throws. The replacement takes the same position.
 			int index = mainToolStrip.Items.IndexOfKey(stripItemKey);
