@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using AnyModalCds;
+using AnyModalEditCtrl2Lib;
 using Communicator2;
 using DradeRo;
 using Xunit;
@@ -126,7 +127,7 @@ namespace Tests
         {
             string jobs = root_ + "jobs/";
             Directory.CreateDirectory(jobs);
-            foreach (string name in new string[] { "a", "b", "c" })
+            foreach (string name in new string[] { "a", "b", "c", "d" })
             {
                 File.WriteAllText(jobs + name + ".desc", "Job " + name);
                 File.WriteAllText(jobs + name + ".xml", "<ClinicalDocument xmlns='urn:hl7-org:v3' xmlns:mm='http://welrevan.com/cdaExtensions'><mm:customerADT/></ClinicalDocument>");
@@ -170,6 +171,17 @@ namespace Tests
                 click(form, "&Close Options", "Get &More Jobs");
                 until(delegate { return form.getCurrentJob() != null; });
                 Assert.Equal("Job b", form.getCurrentJob().getJobStatus().externalId);
+
+                // a STAT job opened over it and submitted gives it back with its audio
+                IAudioPlayer player = form.getCdsEditorCtrl().GetAudioPlayer();
+                until(delegate { return player.GetPlaybackLength() == 2000; });
+                File.WriteAllText(jobs + "d.stat", "");
+                until(delegate { return connector.switchToStatJob(); });
+                Assert.Equal("Job d", form.getCurrentJob().getJobStatus().externalId);
+                click(form, "&Submit");
+                until(delegate { return File.Exists(jobs + "d.edited.xml") && form.getCurrentJob() != null; });
+                Assert.Equal("Job b", form.getCurrentJob().getJobStatus().externalId);
+                until(delegate { return player.GetPlaybackLength() == 2000; });
 
                 // the server refuses a job that another transcriber holds now; it is offered again
                 File.WriteAllText(jobs + "b.assigned", "2/bob");

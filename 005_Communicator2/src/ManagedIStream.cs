@@ -2,23 +2,30 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
+using DradeRo;
 
 namespace Communicator2 {
 
 	/// <summary>
 	/// Hands a .NET stream to the editor control as the COM IStream its stream methods take
-	/// (snapshots, audio). Close and Dispose close the wrapped stream. Copying, regions,
-	/// transactions and clones are not supported.
+	/// (snapshots, audio). Close and Dispose close the wrapped stream, but not a job download's
+	/// audio stream (ThrottledStream): the job keeps that for its next load, and JobDownload ends it
+	/// (when complete, or cancelled as the job leaves the list). Copying, regions, transactions and
+	/// clones are not supported.
 	/// </summary>
 	public class ManagedIStream : IStream, IDisposable {
 		private Stream stream_;
+		// Each load reads a job download's stream from its start, at its own position.
+		private long position_;
 
 		public ManagedIStream(Stream s) {
 			stream_ = s;
 		}
 
 		public void Close() {
-			stream_.Close();
+			if (!(stream_ is ThrottledStream)) {
+				stream_.Close();
+			}
 		}
 
 		void IDisposable.Dispose() {
@@ -26,7 +33,11 @@ namespace Communicator2 {
 		}
 
 		public void Read(byte[] pv, int cb, IntPtr pcbRead) {
+			if (stream_ is ThrottledStream) {
+				stream_.Position = position_;
+			}
 			int read = stream_.Read(pv, 0, cb);
+			position_ += read;
 			if (pcbRead != IntPtr.Zero) {
 				Marshal.WriteInt32(pcbRead, read);
 			}
