@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Communicator2;
@@ -189,6 +191,23 @@ namespace Tests
             Assert.Equal("14", new CustomerAdtLocation("Room", "visit", null).getText(doc));
             Assert.Equal("Doe, Jane", new CdaNameLocation(Patient + "hl7:name").getText(doc));
             Assert.Null(new CustomerAdtLocation("Bed", null, null).getText(doc));
+        }
+
+        [Fact]
+        public void ValidatingASelectChecksTheOptionValueThatSavingWritesNotItsText()
+        {
+            XmlDocument layout = new XmlDocument();
+            layout.LoadXml("<Select><Option Value='F' Text='Female'/><Option Value='M' Text='Male'/>" +
+                "<DataBinding><CustomerAdtLocation src='Sex' group='visit'/><AdtGenderMapper/></DataBinding></Select>");
+            CdaDataBinder binder = new CdaDataBinder();
+            Control select = new Communicator2.UI.Builder(binder).buildControl(layout.DocumentElement);
+            XmlDocument doc = newDocument();
+            new CustomerAdtLocation("Sex", "visit", null).setText(doc, "M");
+            binder.readValuesFromClinicalDocument(doc);
+            typeof(Control).GetMethod("OnValidating", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(select, new object[] { new CancelEventArgs() });
+            ErrorProvider errors = (ErrorProvider)typeof(CdaDataBinder).GetField("errorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(binder);
+            Assert.Equal("", errors.GetError(select));
+            Assert.Equal("Male", select.Text);
         }
 
         [Fact]

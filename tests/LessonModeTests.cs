@@ -383,13 +383,20 @@ namespace Tests
             openLesson();
             Assert.Equal(1.1f, player().PlaybackSpeed);
             command("PlayFaster");
+            // the speed slider's, which the next start of playback plays at; the pedal's fast
+            // forward, used last, is not the author's speed
+            float speed = ((PlaybackSpeedSlider)hosted(typeof(PlaybackSpeedSlider))).getSpeed();
+            Assert.Equal(1.26f, speed);
+            AxAnyModalFootpedal.AxFootpedal pedal = (AxAnyModalFootpedal.AxFootpedal)form_.Footpedal.Controls[0];
+            pedal.Press(2);
+            pedal.Release(2);
             form_.Close();
-            Assert.Equal("1.2.3.2/smith " + (1.1f * 1.15f), File.ReadAllText(speeds).Trim());
+            Assert.Equal("1.2.3.2/smith " + speed, File.ReadAllText(speeds).Trim());
 
             form_ = newForm();
             Assert.Equal(1.0f, player().PlaybackSpeed);
             openLesson();
-            Assert.Equal(1.1f * 1.15f, player().PlaybackSpeed);
+            Assert.Equal(speed, player().PlaybackSpeed);
         }
 
         [Fact]

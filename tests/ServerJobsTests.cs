@@ -393,6 +393,41 @@ namespace Tests
             Assert.False(Directory.Exists(dir));
         }
 
+        /// <summary>
+        /// Plug-ins of a job with two addendums: its document, no models, normals or entities, and
+        /// a whole audio stream per segment.
+        /// </summary>
+        private class AddendumPlugIns : DocumentProvider, DocumentModelProvider, NormalProvider, RelatedEntityProvider, AudioProvider
+        {
+            public ArrayList audioAsked = new ArrayList();
+
+            public CdsDocumentSet getEditingDocument(ObjectId jobId) { return documents(jobId.extension, "<ClinicalDocument/>"); }
+            public CdsDocumentSet getTypingDocument(ObjectId jobId) { return null; }
+            public DocumentModels getDocumentModels(ObjectId documentId, System.Xml.XmlDocument cdaDocument) { return new DocumentModels(); }
+            public NormalIterator getNormalIterator(ObjectId documentId, System.Xml.XmlDocument cdaDocument) { return null; }
+            public RelatedEntityIterator getRelatedEntityIterator(ObjectId documentId, System.Xml.XmlDocument cdaDocument) { return null; }
+            public Stream getAudio(ObjectId jobId) { audioAsked.Add(jobId.extension); return new MemoryStream(new byte[10]); }
+            public ObjectId[] getAddendums(ObjectId jobId) { return new ObjectId[] { ObjectIdTools.construct("0", "add1"), ObjectIdTools.construct("0", "add2") }; }
+            public void setCredentials(UserCredentials userCredentials) { }
+        }
+
+        [Fact]
+        public void JobDownloadFetchesTheAudioOfTheJobAndOfEachAddendum()
+        {
+            PluginCache.setCredentials(new UserCredentials("carol", "pw"));
+            AddendumPlugIns plugIns = new AddendumPlugIns();
+            foreach (string field in new string[] { "documentProvider_", "documentModelProvider_", "normalProvider_", "relatedEntityProvider_", "audioProvider_" })
+                typeof(PluginCache).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PluginCache.getSingleton(), plugIns);
+            JobEdit job = new JobEdit(status("x"), DateTime.Now);
+            JobDownload download = new JobDownload(job);
+            for (int step = 0; step != 20 && !download.isTransferComplete(); ++step)
+                download.transferSomeMore();
+            Assert.True(download.isTransferComplete());
+            Assert.Equal(new object[] { "x", "add1", "add2" }, plugIns.audioAsked.ToArray());
+            Assert.True(job.isAudioStreamingComplete(1) && job.isAudioStreamingComplete(2));
+            Assert.Equal(JobEdit.State.DownloadComplete, job.getState());
+        }
+
         private static object call(object target, string method, params object[] arguments)
         {
             try

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using AnyModalCds;
 using Communicator2;
@@ -113,6 +114,15 @@ namespace Tests
                     // kept for the next start
                     Assert.Equal(prefix, DradaTec.Config.load(CONFIG)["serverUrlPrefix"]);
                     Assert.Equal("demo", DradaTec.Config.load(CONFIG)["domain"]);
+                    // a remembered login (Communicator2.ServerAccess) writes no password
+                    SerializationInfo login = new SerializationInfo(typeof(Communicator2.ServerAccess), new FormatterConverter());
+                    foreach (string[] value in new string[][] { new[] { "userId", "alice" }, new[] { "userPwd", "secret" }, new[] { "serverUrlPrefix", prefix }, new[] { "domain", "demo" } })
+                        login.AddValue(value[0], value[1]);
+                    login.AddValue("version", 0);
+                    SerializationInfo written = new SerializationInfo(typeof(Communicator2.ServerAccess), new FormatterConverter());
+                    new Communicator2.ServerAccess(login, new StreamingContext()).GetObjectData(written, new StreamingContext());
+                    Assert.Equal("alice", written.GetString("userId"));
+                    Assert.Null(written.GetString("userPwd"));
                 }
                 finally
                 {

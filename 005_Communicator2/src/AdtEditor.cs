@@ -43,10 +43,10 @@ namespace Communicator2
 
 			string customerName = getCustomerName(doc);
 			if(customerName == null) customerName = "";
-			// uiFileName_ is joined onto the exe directory; the null check below can never be true
-			// after concatenation.
+			// uiFileName_ is joined onto the exe directory, so the null check looks at uiFileName_
+			// itself.
 			string uiFileName = Util.getExeDir() + "\\" + uiFileName_;
-			if(uiFileName == null) {
+			if(uiFileName_ == null) {
 				throw new Exception("AdtEditor.UiFileName property has not been set");
 			}
 			// A customer-specific file such as "name_Customer.xml" is used only when the customer
@@ -158,7 +158,12 @@ namespace Communicator2
 			rootControl.Dock = DockStyle.Fill;
 			// Existing controls are removed so a rebuilt UI replaces the old one rather than
 			// stacking.
+			Control[] oldControls = new Control[Controls.Count];
+			Controls.CopyTo(oldControls, 0);
 			Controls.Clear();
+			foreach (Control oldControl in oldControls) {
+				oldControl.Dispose();
+			}
 			this.Controls.Add(rootControl);
 			this.ResumeLayout();
 		}
@@ -215,8 +220,8 @@ namespace Communicator2
 				// gives "adt_Acme.xml".
 				return uiFileName.Substring(0, dot) + "_" + customerName + uiFileName.Substring(dot);
 			} else {
-				// Without an extension the literal text "_customerName" is appended, not the name.
-				return uiFileName + "_customerName";
+				// Without an extension "_" and the customer name are appended.
+				return uiFileName + "_" + customerName;
 			}
 		}
 	}

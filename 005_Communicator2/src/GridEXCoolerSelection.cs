@@ -86,9 +86,8 @@ namespace Communicator2
           DataGridViewRow bestMatchRow=null;
           foreach(DataGridViewRow r in grid_.Rows)
           {
-            // Assumes the cell holds a string; any other type throws and ends this search
-            // silently.
-            string s=(string)r.Cells[sortedColumnX].Value;
+            // A cell that holds no string is skipped like an empty one.
+            string s=r.Cells[sortedColumnX].Value as string;
             if(s==null)
               continue;
             int matchLength=countPrefixMatchLength(s, typedText);

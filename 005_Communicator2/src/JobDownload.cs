@@ -230,6 +230,7 @@ public class JobDownload : NetworkTransfer
 						"audio segment " + (currentAudioSegmentX_ -1) + " for job " + 
 						jobEdit_.getJobStatus().externalId, 
 						Util.cdsObjectId2string(jobEdit_.getJobStatus().jobId));
+					return;	// download the next segment in the next step
 				}
 			}
 		}
@@ -281,8 +282,10 @@ public class JobDownload : NetworkTransfer
 		lock (this)
 		{
 			cancelled_ = true;
-			if (throttledStream != null) {
-				throttledStream.Close();
+			// Read once: the transfer thread may clear the field in between.
+			ThrottledStream stream = throttledStream;
+			if (stream != null) {
+				stream.Close();
 			}
 		}
 	}

@@ -403,8 +403,11 @@ namespace Communicator2 {
 			jobStatus_.jobId = Util.string2cdsObjectId((string)info.GetValue("JobId", typeof(string)));			
 			jobStatus_.documentId = Util.string2cdsObjectId((string)info.GetValue("DocumentId", typeof(string)));			
 			jobStatus_.externalId = (string)info.GetValue("ExternalId", typeof(string));			
-			// ExpectedQuality is written but not read back, so after a reload it keeps the
+			// Version 1, which GetObjectData writes, holds ExpectedQuality; an older file keeps the
 			// JobStatus default.
+			if (version >= 1) {
+				jobStatus_.expectedQuality = (int)info.GetValue("ExpectedQuality", typeof(int));
+			}
 			jobStatus_.state = (int)info.GetValue("JobStatus.State", typeof(int));
 			reservationTime_ = (DateTime)info.GetValue("ReservationTime", typeof(DateTime));
 			state_ = (State)info.GetValue("This.State", typeof(State));

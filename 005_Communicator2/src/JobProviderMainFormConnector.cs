@@ -98,6 +98,8 @@ public class JobProviderMainFormConnector
 				// Attaching the state handler before calling onJobStateChanged lets a job that has
 				// already reached a loadable state open right away. Later state changes still
 				// reach the handler.
+				// Removed first, so a job that becomes the top job again gets the handler only once.
+				job.jobStateChanged -= new EventHandler(highestPrioJob_jobStateChanged);
 				job.jobStateChanged += new EventHandler(highestPrioJob_jobStateChanged);
 				onJobStateChanged(job);
 			}
@@ -230,6 +232,7 @@ public class JobProviderMainFormConnector
 				}
 			}
 		}
+		resubmitDialog.Dispose();
 	}
 
 	/// <summary>
@@ -395,10 +398,6 @@ public class JobProviderMainFormConnector
 				e.Cancel = true;
 			}
 		}
-		JobEdit currentJob = mainForm_.getCurrentJob();
-		if (!e.Cancel && currentJob != null) {
-			OnJobDiscarded(new JobEventArgs(currentJob.getJobStatus().jobId));
-		}
 		// Pending uploads get a progress dialog. Cancelling it keeps the application open so that
 		// uploads can finish.
 		if (!e.Cancel && !jobList_.areAllJobUploadsComplete()) {
@@ -408,6 +407,11 @@ public class JobProviderMainFormConnector
 				Logging.writeLogLine("MainForm.OnClosing ShutdownMessageBox was cancelled");
 				e.Cancel = true;
 			}
+		}
+		// The open job is discarded only once every prompt has agreed to close.
+		JobEdit currentJob = mainForm_.getCurrentJob();
+		if (!e.Cancel && currentJob != null) {
+			OnJobDiscarded(new JobEventArgs(currentJob.getJobStatus().jobId));
 		}
 		// Teardown runs only after every prompt has agreed to close. It unsubscribes first, so no
 		// job gets loaded while downloads stop, then it logs out.

@@ -464,7 +464,10 @@ namespace Communicator2 {
 					// just loaded. The snapshot file is decrypted while it is read.
 					if (File.Exists(snapshotFileName)) {
 						try {
-							using (ManagedIStream snapshotFile = new ManagedIStream(Crypt.decrypt(new FileStream(snapshotFileName, FileMode.Open)))) {
+							// The file is closed by its own using too, since closing the decrypting
+							// stream of a corrupt snapshot throws before it closes the file.
+							using (FileStream snapshotStream = new FileStream(snapshotFileName, FileMode.Open))
+							using (ManagedIStream snapshotFile = new ManagedIStream(Crypt.decrypt(snapshotStream))) {
 								cdsEditCtrl.LoadSnapshotFromStream(snapshotFile);
 								snapshotFile.Close();
 							}
@@ -642,7 +645,9 @@ namespace Communicator2 {
 		private void saveCurrentAuthorSpeed() {
 			try {
 				if(currentAuthorId_!=null) {
-					authorPlaybackSpeedDataBase_.setSpeedForAuthor(currentAuthorId_, audioPlayer.PlaybackSpeed);
+					// The slider's speed: the player's may still be the footpedal's forward or rewind
+					// speed.
+					authorPlaybackSpeedDataBase_.setSpeedForAuthor(currentAuthorId_, playbackSpeedSlider.getSpeed());
 				}
 			}catch(Exception exception) {
 				Logging.writeLogLine(exception);
@@ -1768,6 +1773,8 @@ namespace Communicator2 {
 		public bool ConceptDisplayEnabled {
 			set {
 				cdsEditCtrl_.EnableConceptDisplay(value);
+				// Removed first, so setting it again adds the handler only once.
+				cdsEditCtrl_.ConceptsDisplayed-=new AxAnyModalEditCtrl2Lib._ICdsEditorEvents_ConceptsDisplayedEventHandler(cdsEditCtrl__ConceptsDisplayed);
 				cdsEditCtrl_.ConceptsDisplayed+=new AxAnyModalEditCtrl2Lib._ICdsEditorEvents_ConceptsDisplayedEventHandler(cdsEditCtrl__ConceptsDisplayed);
 			}
 		}

@@ -62,6 +62,8 @@ namespace Communicator2
 				int x = 2 + (Width - 4) * c / 4;
 				g.DrawLine(pen, new Point(x, y), new Point(x, y-3));
 			}
+			pen.Dispose();
+			brush.Dispose();
 		}
 
 		#region Component Designer generated code

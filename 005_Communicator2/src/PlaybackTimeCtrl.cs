@@ -95,6 +95,7 @@ namespace Communicator2
             SolidBrush brush = new SolidBrush(SystemColors.Control);
             Rectangle r = new Rectangle(0, 0, this.Width, this.Height);
             g.FillRectangle(brush, r);
+            brush.Dispose();
         }
 
         /// <summary> 

@@ -76,10 +76,11 @@ namespace Communicator2 {
 
 				// Pixel where downloaded audio ends, e.g. width 168, max 1000, downloaded 250
 				// gives 168*250/1000 = 42. Multiplying first keeps precision under integer
-				// division.
-				int downX = Width * downloadedTime_ / getMax();
+				// division, in long so that an hour of milliseconds times the width fits.
+				int downX = (int)((long)Width * downloadedTime_ / getMax());
 				// Fills the not-yet-downloaded span to the right edge, leaving a one-pixel border.
 				g.FillRectangle( sbDown, downX, 1, (Width - downX - 1), Height - 2 );
+				sbDown.Dispose();
 			}
 
 			SolidBrush sbLight = new SolidBrush( SystemColors.ControlLight );
@@ -91,6 +92,9 @@ namespace Communicator2 {
 			int y = Height/2 -2;
 			Rectangle rectTotal = new Rectangle( 2, y, Width-4, 4 );
 			drawRect3d( g, rectTotal, sbLight, sbDark, sbDarkDark, true );
+			sbLight.Dispose();
+			sbDark.Dispose();
+			sbDarkDark.Dispose();
 		}
 
 		private void InitializeComponent()

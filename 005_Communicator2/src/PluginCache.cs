@@ -100,7 +100,7 @@ namespace Communicator2
     //-------------------------------------
     public void dispose ()
     {
-      // credentialVerifier_ is not among the disposed plugins.
+      tryToDispose(credentialVerifier_);
       tryToDispose(documentProvider_);
       tryToDispose(documentModelProvider_);
       tryToDispose(normalProvider_);

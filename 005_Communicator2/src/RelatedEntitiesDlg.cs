@@ -60,8 +60,11 @@ namespace Communicator2
          // expressions used in this class, such as "intendedRecipient/informationRecipient", match
          // the loaded elements.
          sXml = sXml.Replace("xmlns=\"urn:hl7-org:v3\"","");
+         // An empty string stands for no related entities: an empty list.
          if (sXml.Length > 0) 
             infoRcpXml.LoadXml(sXml);
+         else
+            infoRcpXml.LoadXml("<informationRecipients/>");
          XmlNode informationRecipients = (XmlNode)infoRcpXml.LastChild;
          const bool removeOldEntities = true;
          if (removeOldEntities) {
@@ -1022,8 +1025,8 @@ namespace Communicator2
          string family = getInnerText(node.SelectSingleNode("family"));
          string suffix = getInnerText(node.SelectSingleNode("suffix"));
 
-         // temp fix: take the middle name from a second given name
-         if (middle.Length > 0) {
+         // temp fix: take the middle name from a second given name when there is no middle
+         if (middle.Length == 0) {
             XmlNodeList givenNames = node.SelectNodes("given");
             if (givenNames.Count >= 2)
                middle = getInnerText(givenNames[1]);
@@ -1045,8 +1048,8 @@ namespace Communicator2
          string family = getInnerText(node.SelectSingleNode("family"));
          string suffix = getInnerText(node.SelectSingleNode("suffix"));
 
-         // temp fix: take the middle name from a second given name
-         if (middle.Length > 0) {
+         // temp fix: take the middle name from a second given name when there is no middle
+         if (middle.Length == 0) {
             XmlNodeList givenNames = node.SelectNodes("given");
             if (givenNames.Count >= 2)
                middle = getInnerText(givenNames[1]);

@@ -228,8 +228,10 @@ namespace Communicator2
                     Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryKeyNameForOptions);
                     if ((registryKey != null)) {
                         registryKey.SetValue("LocalRelatedEntityFile", getFileToLoad.FileName);
+                        registryKey.Close();
                     }
                 }
+                getFileToLoad.Dispose();
             } catch (Exception ex) {
                 Logging.writeLogLine(ex);
                 MessageBox.Show("load failed, please try a different file");
@@ -247,6 +249,8 @@ namespace Communicator2
             DatabaseLabel.Text = "";
             System.Xml.XmlNode hcpListNode = doc.SelectSingleNode("/RelatedEntities");
             if (hcpListNode == null) {
+                // The label goes back to the list that stays.
+                UpdateDatabaseListBox();
                 throw new Exception("That's not a valid information recipient database");
             }
             //on exception, restore db state by
@@ -388,6 +392,7 @@ namespace Communicator2
         }
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             // The saved file is loaded only on the first Load. If it fails, the error is just
             // logged and the dialog opens with an empty database.
             if (!didLoadOnce) {
@@ -448,6 +453,8 @@ namespace Communicator2
                 DatabaseTextBox.Text = (0 > index || index >= DatabaseListBox.Items.Count) ? "" :
                                        entityNode2text(databaseEntities.ChildNodes[index]);
             } catch (Exception) {
+                // An entry without a full address shows none, not the previous entry's.
+                DatabaseTextBox.Text = "";
             }
         }
         private void DocumentListBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -465,6 +472,8 @@ namespace Communicator2
             databaseEntities.ChildNodes[getEntityIndexById(databaseEntities,
                     documentEntities.ChildNodes[index].SelectSingleNode("intendedRecipient/id"))]));
             } catch (Exception) {
+                // A recipient or entry that cannot be shown shows nothing, not the previous one.
+                DocumentTextBox.Text = "";
             }
         }
         string searchStringForDBlist = "";

@@ -9,8 +9,8 @@ namespace Communicator2
 	/// This class is used by ServerCreationThingy and
 	/// dictation-controller to remember the last
 	/// server to which we logged in, so that we can
-	/// offer to log in to the same server again just by pressing Enter
-	/// next time we start the app.
+	/// offer to log in to the same server again next time we start
+	/// the app; the password is asked for again.
 	/// </summary>
 	[Serializable]
 	public class ServerAccess:ISerializable
@@ -43,13 +43,14 @@ namespace Communicator2
 
 		/// <summary>
 		/// Writes a version number first so the reading constructor can reject layouts it does not
-		/// know.
+		/// know. The password is not kept: its value is written as null, which the reading
+		/// constructor still takes.
 		/// </summary>
 		public void GetObjectData (SerializationInfo info, StreamingContext ctxt)
 		{
 			info.AddValue ("version", 0);
 			info.AddValue ("userId", userId);
-			info.AddValue ("userPwd", userPwd);
+			info.AddValue ("userPwd", (string)null);
 			info.AddValue ("serverUrlPrefix", serverUrlPrefix);
 			info.AddValue ("domain", domain);
 		}

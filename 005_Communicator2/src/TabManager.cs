@@ -43,12 +43,20 @@ namespace Communicator2
 		{
 			while( tabControls_.Count < jobPartN )
 				tabControls_.Add( createTabs() );
+			// The removed sets, with their plug-in controls, are disposed once the host panel shows
+			// a set that stays.
+			ArrayList removedTabControls = new ArrayList();
 			if( tabControls_.Count > jobPartN )
+			{
+				removedTabControls.AddRange(tabControls_.GetRange(jobPartN, tabControls_.Count-jobPartN));
 				tabControls_.RemoveRange(jobPartN, tabControls_.Count-jobPartN);
+			}
 
 			foreach( TabControl tabControl in tabControls_ )
 				setJobResources( tabControl, jobResources );
 			updateViewSplitJobPartCommands();
+			foreach( TabControl removedTabControl in removedTabControls )
+				removedTabControl.Dispose();
 		}
 
 		private void setJobResources(TabControl tabControl, JobResources jobResources)
@@ -77,9 +85,12 @@ namespace Communicator2
 			if( jobPartX+1 >= tabControls_.Count )
 				// cant merge last jobpart with nothing
 				return;
+			TabControl removedTabControl = (TabControl)tabControls_[jobPartX+1];
 			tabControls_.RemoveAt( jobPartX+1 );
 
 			updateViewSplitJobPartCommands();
+			// Disposed once the host panel shows a set that stays.
+			removedTabControl.Dispose();
 		}
 
 		public void saveInClinicalDocument()

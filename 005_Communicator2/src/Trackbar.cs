@@ -78,6 +78,7 @@ namespace Communicator2
 			Graphics g = e.Graphics;
 			Font f = new Font("Arial",10);
 			int fheight = f.Height;
+			f.Dispose();
 
 			SolidBrush controlBrush=new SolidBrush(System.Drawing.SystemColors.Control);
 			SolidBrush controlLightBrush=new SolidBrush(System.Drawing.SystemColors.ControlLightLight);
@@ -87,32 +88,44 @@ namespace Communicator2
 			drawRect3d( g, r, controlLightBrush, controlBrush, controlDarkDarkBrush, true );
 
 			SolidBrush blackBrush=new SolidBrush(Color.Black);
-			onBeforePaintThumb( e );
-			// With a maximum below 1 no thumb is drawn, which also keeps the position divisions
-			// from dividing by zero.
-			if( this.maxPos_ < 1 )
-				return;
-
-			// A control at least as wide as it is tall slides left to right; a taller one slides
-			// bottom to top, so position 0 sits at the bottom.
-			bool horizontal = Width>=Height;
-			if( horizontal )
+			// The brushes are released however the painting ends.
+			try
 			{
-				// Position maps onto the full width; with width 184, pos 50 and max 100 the thumb
-				// centre lands at x=92.
-				int centerX = (this.Width) * this.pos_ / this.maxPos_;
+				onBeforePaintThumb( e );
+				// With a maximum below 1 no thumb is drawn, which also keeps the position divisions
+				// from dividing by zero.
+				if( this.maxPos_ < 1 )
+					return;
 
-				int thumbLeft = centerX - this.thumbWidth_/2;
-				Rectangle thumbRect = new Rectangle( thumbLeft, this.thumbPadding_, thumbWidth_, this.Height-this.thumbPadding_*2 );
-				drawRect3d( g, thumbRect, controlDarkDarkBrush, thumbBrush, controlLightBrush, true);
+				// A control at least as wide as it is tall slides left to right; a taller one slides
+				// bottom to top, so position 0 sits at the bottom.
+				bool horizontal = Width>=Height;
+				if( horizontal )
+				{
+					// Position maps onto the width as the mouse does, so the maximum is the last pixel;
+					// with width 185, pos 50 and max 100 the thumb centre lands at x=92.
+					int centerX = (this.Width-1) * this.pos_ / this.maxPos_;
+
+					int thumbLeft = centerX - this.thumbWidth_/2;
+					Rectangle thumbRect = new Rectangle( thumbLeft, this.thumbPadding_, thumbWidth_, this.Height-this.thumbPadding_*2 );
+					drawRect3d( g, thumbRect, controlDarkDarkBrush, thumbBrush, controlLightBrush, true);
+				}
+				else
+				{
+					int centerY = this.Height * (this.maxPos_-this.pos_) / maxPos_;
+
+					int thumbTop = centerY - this.thumbWidth_/2;
+					Rectangle thumbRect = new Rectangle( this.thumbPadding_, thumbTop, this.Width-this.thumbPadding_*2, this.thumbWidth_ );
+					drawRect3d( g, thumbRect, controlDarkDarkBrush, thumbBrush, controlLightBrush, true);
+				}
 			}
-			else
+			finally
 			{
-				int centerY = this.Height * (this.maxPos_-this.pos_) / maxPos_;
-
-				int thumbTop = centerY - this.thumbWidth_/2;
-				Rectangle thumbRect = new Rectangle( this.thumbPadding_, thumbTop, this.Width-this.thumbPadding_*2, this.thumbWidth_ );
-				drawRect3d( g, thumbRect, controlDarkDarkBrush, thumbBrush, controlLightBrush, true);
+				controlBrush.Dispose();
+				controlLightBrush.Dispose();
+				controlDarkDarkBrush.Dispose();
+				thumbBrush.Dispose();
+				blackBrush.Dispose();
 			}
 		}
 

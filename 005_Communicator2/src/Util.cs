@@ -200,10 +200,11 @@ namespace Communicator2
 
             try
             {
-                // document sets hold only strings and ints, which never need type binding
+                // document sets hold only strings and ints: strings need no type binding, the
+                // boxed int of the count is bound to Int32
                 BinaryFormatter formatter = new BinaryFormatter();
-                // Any record that needs a type lookup throws instead of loading a type named in
-                // the file.
+                // Any other record that needs a type lookup throws instead of loading a type named
+                // in the file.
                 formatter.Binder = new NoTypesSerializationBinder();
 
                 res.jobId = string2cdsObjectId((string)formatter.Deserialize(stream));

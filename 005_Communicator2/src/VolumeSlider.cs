@@ -46,6 +46,8 @@ namespace Communicator2
 
 				g.DrawLine(penGray, new Point(markX, markY-2), new Point(markX, markY+2));
 			}
+			penGray.Dispose();
+			brushGray.Dispose();
 		}
 
 

@@ -176,7 +176,10 @@ namespace Communicator2.Adt
 			{
 				c = (Control)sender;
 				AdtField adt = (AdtField) control2adtField[c];
-				string msg = adt.isValidDisplayForm(c.Text);
+				// The value that saving writes: the checked state of a check box or radio button,
+				// the option value of a select, the text of a text box.
+				string val = getControlValue(c);
+				string msg = adt.isValidDisplayForm(val);
 				errorProvider.SetIconAlignment(c, ErrorIconAlignment.MiddleLeft);
 				this.errorProvider.SetError(c, msg);
 				if (msg != null)
@@ -187,9 +190,9 @@ namespace Communicator2.Adt
 				}
 				// normalize display form
 				AdtDisplayFormMapper mapper = adt.getAdtDisplayFormMapper();
-				string normalized = mapper.xmlForm2displayForm(mapper.displayForm2xmlForm(c.Text));
-				if (c.Text != normalized)
-					c.Text = normalized;
+				string normalized = mapper.xmlForm2displayForm(mapper.displayForm2xmlForm(val));
+				if (val != normalized)
+					setControlValue(c, normalized);
 
 			}
 			catch (Exception ex)
