@@ -195,15 +195,16 @@ namespace Communicator2
                 ofd.Filter = "CDA xml files (*.xml)|*.xml|All files (*.*)|*.*";
                 if (ofd.ShowDialog() == DialogResult.OK)
                 {
-                    // Cleared before loading, so an exception during loading leaves no path from
-                    // an earlier file; it is set only after loadJob returns.
+                    // Cleared before loading, so an exception or a failed load leaves no path from
+                    // an earlier file; it is set only after loadJob succeeds.
                     loadedFileName_ = null;
                     AnyModalCds.ObjectId oid = new AnyModalCds.ObjectId();
                     oid.root = "0";
                     oid.extension = new FileInfo(ofd.FileName).Name;
                     JobEdit job = JobSelectionDialog.createJobEdit(oid, new FileInfo(ofd.FileName).Name, ofd.FileName);
-                    form.loadJob(job);
-                    loadedFileName_ = ofd.FileName;
+                    if (form.loadJob(job)) {
+                        loadedFileName_ = ofd.FileName;
+                    }
                 }
             } 
             catch (Exception ex) 
