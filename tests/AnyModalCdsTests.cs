@@ -1,4 +1,7 @@
 using System;
+using System.Globalization;
+using System.Threading;
+using System.Xml;
 using AnyModalCds;
 using Xunit;
 
@@ -46,6 +49,30 @@ namespace Tests
             Assert.True(T("20240101120000.9+0000") > T("20240101120000.10+0000"));
             Assert.True(T("20240101120000.5+0000") == T("20240101120000.50+0000"));
             Assert.True(T("20240101120000.05+0000") < T("20240101120000.5+0000"));
+        }
+
+        private static Property P(string name, object value) { Property p = new Property(); p.name = name; p.value = value; return p; }
+
+        [Fact]
+        public void PropertiesAreWrittenWithTheirTypeAndAnInvariantNumberAndReadBack()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                XmlDocument dom = new XmlDocument();
+                XmlElement group = dom.CreateElement("group");
+                typeof(ObjectIdTools).Assembly.GetType("AnyModalCds.MMextension").GetMethod("setProperty")
+                    .Invoke(null, new object[] { dom, group, new Property[] { P("weight", 72.5), P("count", 5000000000L) } });
+                Assert.Equal("72.5", group.ChildNodes[0].Attributes["value"].Value);
+                Assert.Equal(72.5, PropertyTools.fromXml((XmlElement)group.ChildNodes[0]).value);
+                Assert.Equal("5000000000", group.ChildNodes[1].Attributes["value"].Value);
+                Assert.Equal("Integer", group.ChildNodes[1].Attributes["type"].Value);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -138,8 +138,8 @@ namespace AnyModalCds {
             prop.name = el.GetAttribute ("key");
             string value = el.HasAttribute ("value") ? el.GetAttribute ("value") : null;
             switch (el.GetAttribute ("type")) {
-                case "Double": prop.value = Convert.ToDouble (value); break;
-                case "Float": prop.value = Convert.ToSingle (value); break;
+                case "Double": prop.value = Convert.ToDouble (value, System.Globalization.CultureInfo.InvariantCulture); break;
+                case "Float": prop.value = Convert.ToSingle (value, System.Globalization.CultureInfo.InvariantCulture); break;
                 case "Integer": prop.value = Convert.ToInt32 (value); break;
                 case "Boolean": prop.value = Convert.ToBoolean (value); break;
                 case "Time":

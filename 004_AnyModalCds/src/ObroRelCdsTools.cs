@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -128,21 +129,21 @@ namespace AnyModalCds
 						typearg = "Null";
 						}
 					else if (val is double) {
-						// Convert.ToString uses the current culture, so the decimal separator
-						// depends on the machine.
-						value = Convert.ToString ((double) val);
+						// The invariant culture gives the same decimal separator on every
+						// machine.
+						value = Convert.ToString ((double) val, CultureInfo.InvariantCulture);
 						typearg = "Double";
 						}
 					else if (val is float) {
-						value = Convert.ToString ((float) val);
+						value = Convert.ToString ((float) val, CultureInfo.InvariantCulture);
 						typearg = "Float";
 						}
 					else if (val is int) {
 						value = Convert.ToString ((int) val);
 						typearg = "Integer";
 						}
-					else if (val is float) {
-						value = Convert.ToString ((float) val);
+					else if (val is long) {
+						value = Convert.ToString ((long) val);
 						typearg = "Integer";
 						}
 					else if (val is bool) {
