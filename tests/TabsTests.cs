@@ -34,7 +34,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(dir_, "1-dm-1.xml"), "<model/>");
             File.WriteAllText(Path.Combine(dir_, "1-dm-2.xml"), "<model/>");
             File.WriteAllText(Path.Combine(dir_, "1-relEnt.xml"),
-                "<RelatedEntities><RelatedEntity><name><given>Mary</given><family>Jones</family><suffix>MD</suffix></name>" +
+                "<RelatedEntities><!-- referring doctors --><RelatedEntity><name><given>Mary</given><family>Jones</family><suffix>MD</suffix></name>" +
                 "<addr><streetAddressLine>1 Main St</streetAddressLine><city>Springfield</city><state>IL</state><postalCode>62701</postalCode></addr>" +
                 "<ObjectId root='2.16' extension='rj1'/></RelatedEntity></RelatedEntities>");
 
@@ -78,6 +78,10 @@ namespace Tests
         [Fact]
         public void RelatedEntitiesDlgAddsARecipientLookedUpInTheJobsEntitiesToTheDocument()
         {
+            // the comment before the job's entity is passed over
+            DradeRo.RelatedEntityIterator entities = form_.getCurrentJob().getRelatedEntityIterator();
+            entities.reset();
+            Assert.Equal("Mary", entities.nextEntity().First);
             Control dialog = show(find(form_, "RelatedEntitiesDlg"));
             DataGridView recipients = field<DataGridView>(dialog, "listboxDocRcps");
             Assert.Equal("Ann Lee", recipients.Rows[0].Cells[1].Value);

@@ -50,6 +50,9 @@ namespace DradaTec
 		/// </summary>
 		public RelatedEntityFields nextEntity()
 		{
+			// Comments and other nodes between the entity elements are skipped.
+			while (relatedEntityNode_ != null && relatedEntityNode_.NodeType != XmlNodeType.Element)
+				relatedEntityNode_ = relatedEntityNode_.NextSibling;
 			if (relatedEntityNode_ != null)
 			{
 				XmlNode relatedEntity = relatedEntityNode_;

@@ -69,7 +69,9 @@ namespace DradaTec
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.PreserveWhitespace = true;
-			doc.Load(stream);
+			using (stream) {
+				doc.Load(stream);
+			}
 			XmlNode contentNode = doc.SelectSingleNode("/normalText/content");
 			if (contentNode == null)
 			{

@@ -19,42 +19,57 @@ namespace DradaTec
 		}
 
 		public void reset() {
-			// Dropping the readers makes the next nextEntity reopen every bundle from its first
-			// entity.
+			// Closing and dropping the readers makes the next nextEntity reopen every bundle from
+			// its first entity.
+			if (readers_ != null) {
+				foreach (RelatedEntityReader reader in readers_) {
+					reader.close();
+				}
+			}
 			readers_ = null;
 		}
 
 		public RelatedEntityFields nextEntity() {
 			if (readers_ == null) {
 				readers_ = new RelatedEntityReader[orderedBundles_.Length];
-				for (int i = 0; i != orderedBundles_.Length; ++i) {
-					BundleDescriptor bundle = orderedBundles_[i];
+				try {
+					for (int i = 0; i != orderedBundles_.Length; ++i) {
+						BundleDescriptor bundle = orderedBundles_[i];
 
-					if (fastAccessCache_ == null) {
-						fastAccessCache_ = ResourceBundleCache.getInstance("providers_fastAccess");
-					}
-
-					string cachedFileName = entityCache_.getCacheFileName(bundle.objectId);
-					string fastAccessFileName = fastAccessCache_.getCacheFileName(bundle.objectId);
-					// The slow zip/XML parse runs only while no fast-access file exists. Later
-					// runs reuse that file.
-					if (!File.Exists(fastAccessFileName)) {
-						using (Stream zipFile = new FileStream(cachedFileName, FileMode.Open, FileAccess.Read)) {
-							RelatedEntityBundleReader slowBundle = new RelatedEntityBundleReader(zipFile);
-							// Built under .tmp and then renamed, so an interrupted build never
-							// leaves a partial fast-access file.
-							string fastAccessTmpFileName = fastAccessFileName+".tmp";
-							Util.createParentDirs(fastAccessTmpFileName);
-							using (FileStream fastAccessTmpFile = new FileStream(fastAccessTmpFileName, FileMode.Create, FileAccess.Write)) {
-								RelatedEntityFastAccessReader.writeFastAccessStream(fastAccessTmpFile, slowBundle);
-							}
-							File.Delete(fastAccessFileName);
-							File.Move(fastAccessTmpFileName, fastAccessFileName);
+						if (fastAccessCache_ == null) {
+							fastAccessCache_ = ResourceBundleCache.getInstance("providers_fastAccess");
 						}
-					}
 
-					FileStream fileStream = new FileStream(fastAccessFileName, FileMode.Open, FileAccess.Read);
-					readers_[i] = new RelatedEntityFastAccessReader(fileStream);
+						string cachedFileName = entityCache_.getCacheFileName(bundle.objectId);
+						string fastAccessFileName = fastAccessCache_.getCacheFileName(bundle.objectId);
+						// The slow zip/XML parse runs only while no fast-access file exists. Later
+						// runs reuse that file.
+						if (!File.Exists(fastAccessFileName)) {
+							using (Stream zipFile = new FileStream(cachedFileName, FileMode.Open, FileAccess.Read)) {
+								RelatedEntityBundleReader slowBundle = new RelatedEntityBundleReader(zipFile);
+								// Built under .tmp and then renamed, so an interrupted build never
+								// leaves a partial fast-access file.
+								string fastAccessTmpFileName = fastAccessFileName+".tmp";
+								Util.createParentDirs(fastAccessTmpFileName);
+								using (FileStream fastAccessTmpFile = new FileStream(fastAccessTmpFileName, FileMode.Create, FileAccess.Write)) {
+									RelatedEntityFastAccessReader.writeFastAccessStream(fastAccessTmpFile, slowBundle);
+								}
+								File.Delete(fastAccessFileName);
+								File.Move(fastAccessTmpFileName, fastAccessFileName);
+							}
+						}
+
+						FileStream fileStream = new FileStream(fastAccessFileName, FileMode.Open, FileAccess.Read);
+						readers_[i] = new RelatedEntityFastAccessReader(fileStream);
+					}
+				} catch (Exception) {
+					// A bundle that cannot be built or opened closes the readers opened before it, and
+					// the next call starts over.
+					foreach (RelatedEntityReader reader in readers_) {
+						if (reader != null) reader.close();
+					}
+					readers_ = null;
+					throw;
 				}
 			}
 
