@@ -621,13 +621,16 @@ namespace Communicator2BugReport
                                         {
                                             // FileShare.ReadWrite lets this read files that
                                             // another process still holds open for writing.
-                                            FileStream inputFile =
+                                            // The using block closes the file also when
+                                            // copying it fails.
+                                            using (FileStream inputFile =
                                                 new FileStream(fn,
                                                                FileMode.Open,
                                                                FileAccess.Read,
-                                                               FileShare.ReadWrite);
-                                            copyStreamFromTo(inputFile, zo);
-                                            inputFile.Close();
+                                                               FileShare.ReadWrite))
+                                            {
+                                                copyStreamFromTo(inputFile, zo);
+                                            }
                                         }
                                         catch (Exception e)
                                         {
@@ -647,13 +650,14 @@ namespace Communicator2BugReport
                             zo.PutNextEntry(entry);
                             try
                             {
-                                FileStream inputFile =
+                                using (FileStream inputFile =
                                     new FileStream(fn,
                                                    FileMode.Open,
                                                    FileAccess.Read,
-                                                   FileShare.ReadWrite);
-                                copyStreamFromTo(inputFile, zo);
-                                inputFile.Close();
+                                                   FileShare.ReadWrite))
+                                {
+                                    copyStreamFromTo(inputFile, zo);
+                                }
                             }
                             catch (Exception e)
                             {
