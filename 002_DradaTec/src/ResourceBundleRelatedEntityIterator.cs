@@ -23,7 +23,8 @@ namespace DradaTec
 			// its first entity.
 			if (readers_ != null) {
 				foreach (RelatedEntityReader reader in readers_) {
-					reader.close();
+					// The slots from a bundle that failed to open on are still empty.
+					if (reader != null) reader.close();
 				}
 			}
 			readers_ = null;
@@ -65,10 +66,7 @@ namespace DradaTec
 				} catch (Exception) {
 					// A bundle that cannot be built or opened closes the readers opened before it, and
 					// the next call starts over.
-					foreach (RelatedEntityReader reader in readers_) {
-						if (reader != null) reader.close();
-					}
-					readers_ = null;
+					reset();
 					throw;
 				}
 			}
