@@ -85,10 +85,10 @@ namespace Communicator2
 				openMenuItem.Click += new EventHandler(commandOpenLesson_Click);
 				fileMenu_.DropDownItems.Add(openMenuItem);
 
-				ToolStripMenuItem commandMenuItem = new System.Windows.Forms.ToolStripMenuItem("Submit");
-				commandMenuItem.Text = "&Submit";
-				commandMenuItem.Click += new EventHandler(commandSubmit_Click);
-				fileMenu_.DropDownItems.Add(commandMenuItem);
+				ToolStripMenuItem submitMenuItem = new System.Windows.Forms.ToolStripMenuItem("Submit");
+				submitMenuItem.Text = "&Submit";
+				submitMenuItem.Click += new EventHandler(commandSubmit_Click);
+				fileMenu_.DropDownItems.Add(submitMenuItem);
 
 				if (trainerModeEnabled) {
 					ToolStripMenuItem openFileMenuItem = new ToolStripMenuItem();
