@@ -74,7 +74,7 @@ namespace Communicator2
 
                 MenuStrip mainMenu = form.getMainMenu();
 
-				ToolStripMenuItem fileMenu_ = new ToolStripMenuItem("File");
+				ToolStripMenuItem fileMenu = new ToolStripMenuItem("File");
 
 				string trainerMode = ConfigurationSettings.AppSettings["EnableTrainerFeatures"];
 				// Only the exact, case-sensitive value "yes" enables trainer features.
@@ -83,24 +83,24 @@ namespace Communicator2
 				ToolStripMenuItem openMenuItem = new System.Windows.Forms.ToolStripMenuItem();
                 openMenuItem.Text = trainerModeEnabled ? "&Open Lesson" : "&Open";
 				openMenuItem.Click += new EventHandler(commandOpenLesson_Click);
-				fileMenu_.DropDownItems.Add(openMenuItem);
+				fileMenu.DropDownItems.Add(openMenuItem);
 
 				ToolStripMenuItem submitMenuItem = new System.Windows.Forms.ToolStripMenuItem("Submit");
 				submitMenuItem.Text = "&Submit";
 				submitMenuItem.Click += new EventHandler(commandSubmit_Click);
-				fileMenu_.DropDownItems.Add(submitMenuItem);
+				fileMenu.DropDownItems.Add(submitMenuItem);
 
 				if (trainerModeEnabled) {
 					ToolStripMenuItem openFileMenuItem = new ToolStripMenuItem();
 					openFileMenuItem.Text = "Open CDS &Document";
 					openFileMenuItem.Click += new EventHandler(commandOpenFile_Click);
-					fileMenu_.DropDownItems.Add(openFileMenuItem);
+					fileMenu.DropDownItems.Add(openFileMenuItem);
 				}
 
 				// Inserted at position 0 so File is the first menu.
 				// In server mode JobProviderMainFormConnector has put its own File menu there.
 				if (jobProvider == null) {
-					mainMenu.Items.Insert(0, fileMenu_);
+					mainMenu.Items.Insert(0, fileMenu);
 				}
 
 				System.Windows.Forms.Application.Run(form);
