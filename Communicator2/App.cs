@@ -326,7 +326,7 @@ namespace Communicator2
             if (lj == null) {
                 throw new Exception("no job selected");
             }
-            string descFileName = lj.getTxtFileName();
+            string descFileName = lj.getDescFileName();
             // "jobs\a.desc" gives "jobs\a", so the document is "jobs\a.xml" and the object id
             // extension is "a".
             string baseName = descFileName.Substring(0, descFileName.LastIndexOf('.'));
@@ -544,7 +544,7 @@ namespace Communicator2
             return title_;
         }
 
-        public string getTxtFileName() 
+        public string getDescFileName() 
         {
             return fileName_;
         }
