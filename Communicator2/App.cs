@@ -451,8 +451,8 @@ namespace Communicator2
                 // The first document goes to "<base>.edited.xml", later ones to
                 // "<base>.edited.2.xml", "<base>.edited.3.xml" and so on; FileMode.Create
                 // overwrites earlier submissions.
-                string outputTxtFileName = baseName + ".edited." + ((i == 0) ? "" : ((i+1) + "."))  + "xml";
-                StreamWriter strm = new StreamWriter(new FileStream(outputTxtFileName, FileMode.Create), new UTF8Encoding());
+                string outputFileName = baseName + ".edited." + ((i == 0) ? "" : ((i+1) + "."))  + "xml";
+                StreamWriter strm = new StreamWriter(new FileStream(outputFileName, FileMode.Create), new UTF8Encoding());
                 strm.Write(jobEdit.getFinalEditedDocumentSet().documents[i].content);
                 strm.Close();
             }
