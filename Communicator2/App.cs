@@ -386,11 +386,11 @@ namespace Communicator2
                     // -dm-1 and -dm-2 present and -dm-3 missing, two models load, and a -dm-2
                     // without a -dm-1 loads none.
                     int documentModelIndex = documentModels.Count + 1;
-                    string prevDocumentModelFile = baseName + "-dm-"+documentModelIndex+".xml";
-                    if (!File.Exists(prevDocumentModelFile)) break;
+                    string documentModelFile = baseName + "-dm-"+documentModelIndex+".xml";
+                    if (!File.Exists(documentModelFile)) break;
                     // load this model into list
                     DocumentModel testModel = new DocumentModel();
-                    StreamReader testModelInput = new StreamReader(new FileStream(prevDocumentModelFile, FileMode.Open, FileAccess.Read));
+                    StreamReader testModelInput = new StreamReader(new FileStream(documentModelFile, FileMode.Open, FileAccess.Read));
                     try
                     {
                         testModel.content = testModelInput.ReadToEnd();
