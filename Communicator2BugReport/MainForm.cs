@@ -3,6 +3,7 @@ using Communicator2;
 using System.IO;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip.Compression;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 namespace Communicator2BugReport
@@ -576,7 +577,7 @@ namespace Communicator2BugReport
                 {
                     ZipOutputStream zo =
                         new ZipOutputStream(File.Create(saveFileDialog.FileName));
-                    zo.SetLevel(9);  // aka best compression
+                    zo.SetLevel(Deflater.BEST_COMPRESSION);
 
                     //
                     // In spite of the name, this is not really
