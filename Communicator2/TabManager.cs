@@ -265,30 +265,30 @@ namespace Communicator2
 
 		static Keys[] viewSplitJobPartShortCuts =
 			{
-				Keys.LButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.ShiftKey|Keys.Space|Keys.Alt
+				Keys.D1|Keys.Alt,
+				Keys.D2|Keys.Alt,
+				Keys.D3|Keys.Alt,
+				Keys.D4|Keys.Alt,
+				Keys.D5|Keys.Alt,
+				Keys.D6|Keys.Alt,
+				Keys.D7|Keys.Alt,
+				Keys.D8|Keys.Alt,
+				Keys.D9|Keys.Alt,
+				Keys.D0|Keys.Alt
 			};
 
 		static Keys[] activateTabShortcuts =
 			{
-				Keys.LButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.ShiftKey|Keys.Space|Keys.Control
+				Keys.D1|Keys.Control,
+				Keys.D2|Keys.Control,
+				Keys.D3|Keys.Control,
+				Keys.D4|Keys.Control,
+				Keys.D5|Keys.Control,
+				Keys.D6|Keys.Control,
+				Keys.D7|Keys.Control,
+				Keys.D8|Keys.Control,
+				Keys.D9|Keys.Control,
+				Keys.D0|Keys.Control
 			};
 
 		string viewSplitJobPartCmdPrefix="Split Job Part ";
