@@ -340,9 +340,9 @@ namespace Communicator2
 			{
 				// Every item after the separator is assumed to be a part command, so nothing else
 				// may be added to the view menu after the separator.
-				for( int a2=splitJobPartCmd0+1; a2 < viewMenuItem_.DropDownItems.Count; a2++ )
+				for( int itemX=splitJobPartCmd0+1; itemX < viewMenuItem_.DropDownItems.Count; itemX++ )
 				{
-					((ToolStripMenuItem)viewMenuItem_.DropDownItems[a2]).Checked = ( a2 - (splitJobPartCmd0+1) == visDocX );
+					((ToolStripMenuItem)viewMenuItem_.DropDownItems[itemX]).Checked = ( itemX - (splitJobPartCmd0+1) == visDocX );
 				}
 			}
 
@@ -355,10 +355,10 @@ namespace Communicator2
 				if( tabControlHostPanel_.Controls.Count > 0 )
 				{
 					// remember the old tab page
-					int nexti = ((TabControl)tabControlHostPanel_.Controls[0]).SelectedIndex;
+					int oldTabX = ((TabControl)tabControlHostPanel_.Controls[0]).SelectedIndex;
 
 					// make the current page active, to help it set some things that need to be set once
-					t.SelectTab( nexti );
+					t.SelectTab( oldTabX );
 				}
 
 				// switch tab controls
@@ -397,7 +397,7 @@ namespace Communicator2
 		{
 			// create menu commands
 			int i = 0;
-			ArrayList a = new ArrayList();
+			ArrayList commands = new ArrayList();
 			for(int tabX=0; tabX != t.TabPages.Count; tabX++)
 			{
 				ToolStripMenuItem cmd = new System.Windows.Forms.ToolStripMenuItem();
@@ -410,10 +410,10 @@ namespace Communicator2
 				viewMenuItem_.DropDownItems.Add( cmd );
 				// The index stored with each command is its tab index; the click handler finds it
 				// by comparing menu text, so two tabs with the same Text both activate the first.
-				a.Add( new ViewTabCommand( cmd, i) );
+				commands.Add( new ViewTabCommand( cmd, i) );
 				i++;
 			}
-			viewTabCommands_ = (ViewTabCommand[])a.ToArray(typeof(ViewTabCommand));
+			viewTabCommands_ = (ViewTabCommand[])commands.ToArray(typeof(ViewTabCommand));
 		}
 
 		private void activateTabCommand_Click(object sender, System.EventArgs e)
