@@ -65,14 +65,14 @@ namespace Communicator2
             infoRcpXml.LoadXml(sXml);
          else
             infoRcpXml.LoadXml("<informationRecipients/>");
-         XmlNode informationRecipients = (XmlNode)infoRcpXml.LastChild;
+         XmlNode informationRecipients = infoRcpXml.LastChild;
          const bool removeOldEntities = true;
          if (removeOldEntities) {
             Trace.Assert(informationRecipients.Name == "informationRecipients");
             // The next sibling is captured before removal, because RemoveChild detaches the node
             // and its NextSibling then becomes null, which would end the loop early.
-            for (XmlNode participant = (XmlNode)informationRecipients.FirstChild, next; participant != null; participant = next) {
-               next = (XmlNode)participant.NextSibling;
+            for (XmlNode participant = informationRecipients.FirstChild, next; participant != null; participant = next) {
+               next = participant.NextSibling;
                if (participant.Name == "informationRecipient")
                   informationRecipients.RemoveChild(participant);
             }
@@ -88,8 +88,8 @@ namespace Communicator2
       void CustomControl.saveInClinicalDocument(XmlDocument doc) {
          // Same pattern as above: read NextSibling before RemoveChild so the walk survives each
          // removal.
-         for (XmlNode oldParticipant=(XmlNode)doc.DocumentElement.FirstChild,next; oldParticipant != null; oldParticipant = next) {
-            next = (XmlNode)oldParticipant.NextSibling;
+         for (XmlNode oldParticipant=doc.DocumentElement.FirstChild,next; oldParticipant != null; oldParticipant = next) {
+            next = oldParticipant.NextSibling;
             // note that there seem to be no participants in any of our current documents!
             if (oldParticipant.Name == "informationRecipient" || oldParticipant.Name == "authenticator" || oldParticipant.Name == "participant")
                doc.DocumentElement.RemoveChild(oldParticipant);
@@ -649,7 +649,7 @@ namespace Communicator2
          foreach (RelatedEntity entity in documentEntities) {
             // A clone is appended, so the returned tree never takes ownership of the entity's own
             // node.
-            XmlNode node = ((XmlNode)entity.participant).CloneNode(true);
+            XmlNode node = entity.participant.CloneNode(true);
             informationRecipients.AppendChild(node);
             // Unfortunately, there are current EvnoRex CDS EnglishGenerators that can't handle empty names.  
             // Check for that case here:
