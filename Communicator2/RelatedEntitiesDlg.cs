@@ -626,12 +626,12 @@ namespace Communicator2
                XmlNode bullshitInfoRcp = rcp.SelectSingleNode("intendedRecipient/informationRecipient");
                if (bullshitInfoRcp != null) {
                   // *** this is a bug in the CDS coming from CDSView:
-                  XmlNode tmp = doc.CreateElement("participant");
-                  tmp.AppendChild(cloneAndRename(bullshitInfoRcp.ParentNode, informationRecipient2participantNameMapping));
+                  XmlNode participant = doc.CreateElement("participant");
+                  participant.AppendChild(cloneAndRename(bullshitInfoRcp.ParentNode, informationRecipient2participantNameMapping));
                   XmlAttribute typeCode = doc.CreateAttribute("typeCode");
                   typeCode.Value = "IRCP";
-                  tmp.Attributes.Append(typeCode);
-                  documentEntities.Add(new RelatedEntity(tmp, false));
+                  participant.Attributes.Append(typeCode);
+                  documentEntities.Add(new RelatedEntity(participant, false));
                   // ***
                }
             }
