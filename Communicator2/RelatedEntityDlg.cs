@@ -513,10 +513,10 @@ namespace Communicator2
     {
         public XmlNode participant;
         public bool includeSignatureLine;
-        public RelatedEntity(XmlNode p, bool i)
+        public RelatedEntity(XmlNode participant_, bool includeSignatureLine_)
         {
-            participant = p;
-            includeSignatureLine = i;
+            participant = participant_;
+            includeSignatureLine = includeSignatureLine_;
         }
         public bool isJobCopyRecipient()
         {
