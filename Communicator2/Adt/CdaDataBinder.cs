@@ -35,7 +35,7 @@ namespace Communicator2.Adt
 			{
 				control2adtField[control] = AdtFieldBuilder.build(dataBindingNode);
 				// add validator
-				control.Validating+=new CancelEventHandler(this.textBox_Validating);
+				control.Validating+=new CancelEventHandler(this.control_Validating);
 			}
 			else if (type == "WorkTypeSelector")
 			{
@@ -169,7 +169,7 @@ namespace Communicator2.Adt
 			return control is TextBox && ((TextBox) control).ReadOnly;
 		}
 
-		private void textBox_Validating(object sender, System.ComponentModel.CancelEventArgs e)
+		private void control_Validating(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 		    Control c = null;
 			try
