@@ -135,10 +135,10 @@ namespace Communicator2.UI
         private Control buildRadioButton(XmlNode node)
         {
             Util.ensureNoUnknownAttribs(node, labelAttribNames);
-            RadioButton checkBox = new RadioButton();
-            checkBox.Text = getXmlAttrib(node, "Text");
-            buildAndAddChildControls(checkBox, node, noChildNodeNames);
-            return checkBox;
+            RadioButton radioButton = new RadioButton();
+            radioButton.Text = getXmlAttrib(node, "Text");
+            buildAndAddChildControls(radioButton, node, noChildNodeNames);
+            return radioButton;
         }
        
         private Control buildSelect(XmlNode node)
