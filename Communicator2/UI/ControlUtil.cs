@@ -47,9 +47,9 @@ namespace Communicator2.UI
                     return GetCheckBoxPreferredSize(control);
             }
 
-            IControlLayoutInformation g = (control as IControlLayoutInformation);
-            if (g != null)
-                return g.getPreferredSize();
+            IControlLayoutInformation layoutInformation = (control as IControlLayoutInformation);
+            if (layoutInformation != null)
+                return layoutInformation.getPreferredSize();
 
             throw new System.Exception("cannot determine control's preferred size: " + control.GetType().Name);
         }
