@@ -42,10 +42,10 @@ namespace Communicator2.UI
 	    {
 	        Size preferredSize = new Size(4,4);
 		    foreach(Control ctrl in Controls) {
-				Size tmpSize = ControlUtil.getControlPreferredSize(ctrl);
+				Size childSize = ControlUtil.getControlPreferredSize(ctrl);
 				// The width is the widest child plus the insets on both sides; the height adds each
 				// child plus padding to the 4 pixel base.
-				preferredSize = new Size(Math.Max(tmpSize.Width + 2 * padding, preferredSize.Width), padding + tmpSize.Height + preferredSize.Height);
+				preferredSize = new Size(Math.Max(childSize.Width + 2 * padding, preferredSize.Width), padding + childSize.Height + preferredSize.Height);
 			}
 	        return preferredSize;
 	    }
