@@ -41,15 +41,15 @@ namespace Communicator2
 
     private void grid__KeyPress(object sender, KeyPressEventArgs e)
     {
-      char numKey=e.KeyChar;
+      char key=e.KeyChar;
       // Folds upper case to lower so the typed text is stored in one case.
-      if('A'<=numKey && numKey <='Z')
-        numKey=(char)(numKey-'A'+'a');
+      if('A'<=key && key <='Z')
+        key=(char)(key-'A'+'a');
       // Accepts letters plus the range from space to '@', which covers digits and common
       // punctuation.
-      if(('a'<=numKey && numKey<='z')
+      if(('a'<=key && key<='z')
            ||
-     (' '<=numKey && numKey<='@') // digit = 0x30 - 0x39
+     (' '<=key && key<='@') // digit = 0x30 - 0x39
         )
       {
          // reset search pattern after one second
@@ -58,9 +58,9 @@ namespace Communicator2
          // A pause of one second or more starts a new search text instead of extending the old
          // one.
          if(timeNow-timeAtLastLetterKeyPress< oneSecond)
-           typedText=typedText+numKey;
+           typedText=typedText+key;
          else
-           typedText=""+numKey;
+           typedText=""+key;
 
          timeAtLastLetterKeyPress=timeNow;
          startSearching_=true;
