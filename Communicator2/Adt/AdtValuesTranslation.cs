@@ -67,8 +67,7 @@ namespace Communicator2.Adt
 
 		public static string Edit2XmlDate(string editDate) {
 			if (editDate.Length == 0) return editDate;
-			string s = editDate;
-			string[] splitted = s.Split(new char[] {'/'});
+			string[] splitted = editDate.Split(new char[] {'/'});
 			string month=null, day=null, year=null;
 			bool isError = false;
 			if(splitted.Length == 3) {
