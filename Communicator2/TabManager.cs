@@ -265,30 +265,30 @@ namespace Communicator2
 
 		static Keys[] viewSplitJobPartShortCuts =
 			{
-				Keys.LButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.LButton|Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Alt,
-				Keys.ShiftKey|Keys.Space|Keys.Alt
+				Keys.D1|Keys.Alt,
+				Keys.D2|Keys.Alt,
+				Keys.D3|Keys.Alt,
+				Keys.D4|Keys.Alt,
+				Keys.D5|Keys.Alt,
+				Keys.D6|Keys.Alt,
+				Keys.D7|Keys.Alt,
+				Keys.D8|Keys.Alt,
+				Keys.D9|Keys.Alt,
+				Keys.D0|Keys.Alt
 			};
 
 		static Keys[] activateTabShortcuts =
 			{
-				Keys.LButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.RButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.RButton|Keys.MButton|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.LButton|Keys.Back|Keys.ShiftKey|Keys.Space|Keys.Control,
-				Keys.ShiftKey|Keys.Space|Keys.Control
+				Keys.D1|Keys.Control,
+				Keys.D2|Keys.Control,
+				Keys.D3|Keys.Control,
+				Keys.D4|Keys.Control,
+				Keys.D5|Keys.Control,
+				Keys.D6|Keys.Control,
+				Keys.D7|Keys.Control,
+				Keys.D8|Keys.Control,
+				Keys.D9|Keys.Control,
+				Keys.D0|Keys.Control
 			};
 
 		string viewSplitJobPartCmdPrefix="Split Job Part ";
@@ -340,9 +340,9 @@ namespace Communicator2
 			{
 				// Every item after the separator is assumed to be a part command, so nothing else
 				// may be added to the view menu after the separator.
-				for( int a2=splitJobPartCmd0+1; a2 < viewMenuItem_.DropDownItems.Count; a2++ )
+				for( int itemX=splitJobPartCmd0+1; itemX < viewMenuItem_.DropDownItems.Count; itemX++ )
 				{
-					((ToolStripMenuItem)viewMenuItem_.DropDownItems[a2]).Checked = ( a2 - (splitJobPartCmd0+1) == visDocX );
+					((ToolStripMenuItem)viewMenuItem_.DropDownItems[itemX]).Checked = ( itemX - (splitJobPartCmd0+1) == visDocX );
 				}
 			}
 
@@ -355,10 +355,10 @@ namespace Communicator2
 				if( tabControlHostPanel_.Controls.Count > 0 )
 				{
 					// remember the old tab page
-					int nexti = ((TabControl)tabControlHostPanel_.Controls[0]).SelectedIndex;
+					int oldTabX = ((TabControl)tabControlHostPanel_.Controls[0]).SelectedIndex;
 
 					// make the current page active, to help it set some things that need to be set once
-					t.SelectTab( nexti );
+					t.SelectTab( oldTabX );
 				}
 
 				// switch tab controls
@@ -397,7 +397,7 @@ namespace Communicator2
 		{
 			// create menu commands
 			int i = 0;
-			ArrayList a = new ArrayList();
+			ArrayList commands = new ArrayList();
 			for(int tabX=0; tabX != t.TabPages.Count; tabX++)
 			{
 				ToolStripMenuItem cmd = new System.Windows.Forms.ToolStripMenuItem();
@@ -410,10 +410,10 @@ namespace Communicator2
 				viewMenuItem_.DropDownItems.Add( cmd );
 				// The index stored with each command is its tab index; the click handler finds it
 				// by comparing menu text, so two tabs with the same Text both activate the first.
-				a.Add( new ViewTabCommand( cmd, i) );
+				commands.Add( new ViewTabCommand( cmd, i) );
 				i++;
 			}
-			viewTabCommands_ = (ViewTabCommand[])a.ToArray(typeof(ViewTabCommand));
+			viewTabCommands_ = (ViewTabCommand[])commands.ToArray(typeof(ViewTabCommand));
 		}
 
 		private void activateTabCommand_Click(object sender, System.EventArgs e)
