@@ -55,9 +55,9 @@ namespace Communicator2
 			}
 		}
 
-		public void addTransfer(NetworkTransfer NetworkTransfer, NetworkTransferPriority prio)
+		public void addTransfer(NetworkTransfer transfer, NetworkTransferPriority prio)
 		{
-			Trace.Assert(NetworkTransfer != null);
+			Trace.Assert(transfer != null);
 			lock(this)
 			{
 				int i = 0;
@@ -66,7 +66,7 @@ namespace Communicator2
 					if (prio > ((NetworkTransferAndPrio)jobs_[i]).prio)
 						break;
 				}
-				jobs_.Insert(i, new NetworkTransferAndPrio(NetworkTransfer,prio));
+				jobs_.Insert(i, new NetworkTransferAndPrio(transfer,prio));
 				if (!downloadStopped_)
 					startTransfers();
 			}
