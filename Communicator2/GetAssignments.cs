@@ -6,7 +6,7 @@ namespace Communicator2
   class GetAssignments : NetworkTransfer
   {
     public event GetAssignmentsEventHandler onGetAssignments;
-    public delegate void GetAssignmentsEventHandler(DradeRo.Assignment[] jobs);
+    public delegate void GetAssignmentsEventHandler(DradeRo.Assignment[] assignments);
 
     //------------------------
     public GetAssignments (AbstractJobList jobList, 
@@ -24,10 +24,10 @@ namespace Communicator2
 
       // Runs on the transfer manager's thread; the handler, here
       // JobListPollingServer.onGetAssignments, runs on that same thread.
-      Assignment[] jobIds = jobProvider_.getAssignments(jobN_);
+      Assignment[] assignments = jobProvider_.getAssignments(jobN_);
       
       if (onGetAssignments != null) {
-        onGetAssignments(jobIds);
+        onGetAssignments(assignments);
       }
       Logging.writeLogLine("finished processing getAssignments results");
 

@@ -146,20 +146,20 @@ namespace Communicator2
           networkTransferManager_.addTransfer(assignmentsGetter, NetworkTransferPriority.high);
         }
         else {
-          Assignment[] jobIds = jobProvider_.getAssignments(desiredUnfinishedJobN_);
+          Assignment[] assignments = jobProvider_.getAssignments(desiredUnfinishedJobN_);
           // Direct mode runs the callback on the calling thread, usually the prefetch worker.
-          onGetAssignments(jobIds);
+          onGetAssignments(assignments);
         }
       }
     }
 
-    private void onGetAssignments (DradeRo.Assignment[] jobIds)
+    private void onGetAssignments (DradeRo.Assignment[] assignments)
     {
-      if (jobIds == null) {
-        jobIds = new Assignment[0];
+      if (assignments == null) {
+        assignments = new Assignment[0];
       }
       // Logs "empty" once per empty streak; the flag also drives getQueueStatusText.
-      if (jobIds.Length == 0) {
+      if (assignments.Length == 0) {
         if (!didLogEmptyJobQueueMsg_) {
           Logging.writeLogLine(LogLvl.Event, "job queue is empty");
           didLogEmptyJobQueueMsg_ = true;
@@ -172,7 +172,7 @@ namespace Communicator2
       //-- prefetch new jobs
       ArrayList newUnfinishedJobs = new ArrayList();
 
-      foreach (Assignment assignment in jobIds) {
+      foreach (Assignment assignment in assignments) {
         ObjectId jobId = assignment.jobId;
 
         // Caps the new list at desiredUnfinishedJobN_; with a desired count of 0 no assignment is
