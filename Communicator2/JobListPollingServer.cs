@@ -217,11 +217,9 @@ namespace Communicator2
         //-- starting fetching info, start async transfer
         if (jobToReuse == null) {
 
-          Assignment assign = assignment;
-          JobStatus jobDescr = assign.jobStatus;
-          JobEdit job = new JobEdit(jobDescr, DateTime.Now);
-          job.isTypingJob = assign.isTypingJob;
-          job.isSTAT = assign.isSTAT;
+          JobEdit job = new JobEdit(assignment.jobStatus, DateTime.Now);
+          job.isTypingJob = assignment.isTypingJob;
+          job.isSTAT = assignment.isSTAT;
           // Fresh JobEdit is cleared of cached resources before its download is queued.
           job.discardCachedResources(); // remove M3 junk
           networkTransferManager_.addTransfer(new JobDownload(job), NetworkTransferPriority.normal);
