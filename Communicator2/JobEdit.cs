@@ -385,8 +385,7 @@ namespace Communicator2 {
 			Stream stream = Crypt.decrypt(File.Open(fileName, FileMode.Open));
 			try {
 				BinaryFormatter bf = Util.newCustomBinaryFormatter();
-				JobEdit e = (JobEdit)bf.Deserialize(stream);
-				return e;
+				return (JobEdit)bf.Deserialize(stream);
 			} finally {
 					stream.Close();
 			}
