@@ -252,9 +252,9 @@ namespace Communicator2 {
 		/// flag set.
 		/// </summary>
 		public void audioStreamingComplete(int segmentX) {
-			bool doevnt = !isAudioStreamingComplete_[segmentX];
+			bool raiseEvent = !isAudioStreamingComplete_[segmentX];
 			isAudioStreamingComplete_[segmentX] = true;
-			if (doevnt && audioStreamingCompleteEvent != null) {
+			if (raiseEvent && audioStreamingCompleteEvent != null) {
 				audioStreamingCompleteEvent(this, new EventArgsInt(segmentX));
 			}
 		}
@@ -275,9 +275,9 @@ namespace Communicator2 {
 		/// </summary>
 		public void audioStreamingStarted(int segmentX, Stream audioDownloadStream) {
 			audioStreams_[segmentX] = audioDownloadStream;
-			bool doevnt = !isAudioStreamingStarted_[segmentX];
+			bool raiseEvent = !isAudioStreamingStarted_[segmentX];
 			isAudioStreamingStarted_[segmentX] = true;
-			if (doevnt && audioStreamingStartedEvent != null) {
+			if (raiseEvent && audioStreamingStartedEvent != null) {
 				audioStreamingStartedEvent(this, new EventArgsInt(segmentX));
 			}
 		}
