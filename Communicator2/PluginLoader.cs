@@ -14,7 +14,7 @@ namespace Communicator2
      * The plugin must have a public no-arg constructor.
      */
     public static object getInstance(PluginLocation location, UserCredentials userCredentials) {
-      Type classInstance = null;
+      Type pluginType = null;
 
       if (location.assemblyName != null) {
 
@@ -26,8 +26,8 @@ namespace Communicator2
         Path.Combine(Util.getExeDir(), location.assemblyName);
         // attempt to load an old-style assembled callout
         Assembly assembly = Assembly.LoadFile(assemblyPath);
-        classInstance = assembly.GetType(location.className);
-        if (classInstance == null) {
+        pluginType = assembly.GetType(location.className);
+        if (pluginType == null) {
           throw new Exception("could not find plugin '" + location.className + "' in " + location.assemblyName);
         }
 
@@ -39,19 +39,19 @@ namespace Communicator2
         // The first loaded assembly that defines the class wins, so a duplicate full class name
         // elsewhere is silently ignored.
         foreach (Assembly assembly in assemblies) {
-          classInstance = assembly.GetType(location.className);
-          if (classInstance != null) {
+          pluginType = assembly.GetType(location.className);
+          if (pluginType != null) {
             break;
           }
         }
-        if (classInstance == null) {
+        if (pluginType == null) {
           throw new Exception("could not find plugin '" + location.className + "' in loaded assemblies");
         }
         
       }
 
       // instantiate the plugin
-      ConstructorInfo constructorInfo = classInstance.GetConstructor(Type.EmptyTypes);
+      ConstructorInfo constructorInfo = pluginType.GetConstructor(Type.EmptyTypes);
       if (constructorInfo == null) {
         throw new Exception("plugin '" + location.className + "' lacks public constructor");
       }
