@@ -68,10 +68,9 @@ namespace Communicator2
       if (!(plugin is DradeRo.Plugin)) {
         throw new Exception("plugin " + location.className + " doesnt implement DradeRo.Plugin");
       }
-      DradeRo.Plugin plugin2 = (DradeRo.Plugin)plugin;
       // Credentials are handed over before the plugin is returned, so callers always get a plugin
       // that already has them.
-      plugin2.setCredentials(userCredentials);
+      ((DradeRo.Plugin)plugin).setCredentials(userCredentials);
       return plugin;
     }
 
