@@ -18,13 +18,13 @@ namespace Communicator2
             // ":, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null"
             Type res = null;
 
-            string tempAssemblyName = assemblyName.Split(',')[0];
+            string simpleAssemblyName = assemblyName.Split(',')[0];
 
             Assembly[] assemblies = System.AppDomain.CurrentDomain.GetAssemblies();
 
             foreach (Assembly assembly in assemblies)
             {
-                if (tempAssemblyName == assembly.FullName.Split(',')[0])
+                if (simpleAssemblyName == assembly.FullName.Split(',')[0])
                 {
                     res = assembly.GetType(typeName);
                     break;
