@@ -16,10 +16,10 @@ namespace Communicator2
         /// An immediate snapshot is taken on start, then one every 10 seconds. Calling start again
         /// re-targets the file and editor and resets the log-once flag.
         /// </summary>
-        public void start(ICdsEditorCtrl c, string f)
+        public void start(ICdsEditorCtrl editCtrl, string fileName)
         {
-            filename = f;
-            cdsEditCtrl = c;
+            filename = fileName;
+            cdsEditCtrl = editCtrl;
             didLogExceptionsAlready = false;
             timer_.Start();
             timer__Tick(null, null);
