@@ -426,16 +426,16 @@ namespace Communicator2
 
         public static bool areStatJobsEnabled()
         {
-            string scf = System.Configuration.ConfigurationSettings.AppSettings["StatJobsEnabled"];
+            string setting = System.Configuration.ConfigurationSettings.AppSettings["StatJobsEnabled"];
             // Only the exact lowercase value "yes" enables the switch; a missing key counts as
             // disabled.
-            return (scf != null && scf == "yes");
+            return (setting != null && setting == "yes");
         }
 
         public static bool isStatJobPollingEnabled()
         {
-            string scf = System.Configuration.ConfigurationSettings.AppSettings["StatJobPollingEnabled"];
-            return (scf != null && scf == "yes");
+            string setting = System.Configuration.ConfigurationSettings.AppSettings["StatJobPollingEnabled"];
+            return (setting != null && setting == "yes");
         }
 
         /// <summary>
