@@ -570,9 +570,9 @@ public class JobProviderMainFormConnector
 				}
 			}
 		}
-		catch(Exception myexp) {
-			MessageBox.Show("Command failed:\n" + myexp.Message);
-			Logging.writeLogLine(myexp);
+		catch(Exception ex) {
+			MessageBox.Show("Command failed:\n" + ex.Message);
+			Logging.writeLogLine(ex);
 		}
 	}
 
