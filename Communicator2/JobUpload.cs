@@ -44,11 +44,11 @@ namespace Communicator2
       if (!userLostOwnership_) {
         job_.setState(JobEdit.State.Submitting);
         // this may might throw exception, but let the caller handle that:
-        DradeRo.DocumentSubmitter ds =
+        DradeRo.DocumentSubmitter documentSubmitter =
           PluginCache.getSingleton().getDocumentSubmitter();
         // An exception here leaves the state at Submitting and the transfer incomplete for the
         // manager to handle.
-        ds.submitDocument(job_.getJobStatus().jobId, job_.getFinalEditedDocumentSet()); // takes document set
+        documentSubmitter.submitDocument(job_.getJobStatus().jobId, job_.getFinalEditedDocumentSet()); // takes document set
           job_.setState(JobEdit.State.Submitted);
         Logging.writeLogLine(LogLvl.Event,
           "completed submitting job " + job_.getJobStatus().externalId
