@@ -32,8 +32,7 @@ namespace Communicator2
 			// exception.
 			if(version!=0)
 			{
-			  string e="ServerAccess unexpected serialization version number "+version;
-			  throw new Exception (e);
+			  throw new Exception ("ServerAccess unexpected serialization version number "+version);
 			}
 			userId=(string)info.GetValue ("userId", typeof (string));
 			userPwd=(string)info.GetValue ("userPwd", typeof (string));
