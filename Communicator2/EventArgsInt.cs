@@ -8,6 +8,6 @@ namespace Communicator2 {
     /// </summary>
     public class EventArgsInt: EventArgs {
         public int val;
-        public EventArgsInt(int x) { val = x; }
+        public EventArgsInt(int value) { val = value; }
     }
 }
