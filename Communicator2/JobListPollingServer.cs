@@ -146,20 +146,20 @@ namespace Communicator2
           networkTransferManager_.addTransfer(assignmentsGetter, NetworkTransferPriority.high);
         }
         else {
-          Assignment[] jobIds = jobProvider_.getAssignments(desiredUnfinishedJobN_);
+          Assignment[] assignments = jobProvider_.getAssignments(desiredUnfinishedJobN_);
           // Direct mode runs the callback on the calling thread, usually the prefetch worker.
-          onGetAssignments(jobIds);
+          onGetAssignments(assignments);
         }
       }
     }
 
-    private void onGetAssignments (DradeRo.Assignment[] jobIds)
+    private void onGetAssignments (DradeRo.Assignment[] assignments)
     {
-      if (jobIds == null) {
-        jobIds = new Assignment[0];
+      if (assignments == null) {
+        assignments = new Assignment[0];
       }
       // Logs "empty" once per empty streak; the flag also drives getQueueStatusText.
-      if (jobIds.Length == 0) {
+      if (assignments.Length == 0) {
         if (!didLogEmptyJobQueueMsg_) {
           Logging.writeLogLine(LogLvl.Event, "job queue is empty");
           didLogEmptyJobQueueMsg_ = true;
@@ -172,7 +172,7 @@ namespace Communicator2
       //-- prefetch new jobs
       ArrayList newUnfinishedJobs = new ArrayList();
 
-      foreach (Assignment assignment in jobIds) {
+      foreach (Assignment assignment in assignments) {
         ObjectId jobId = assignment.jobId;
 
         // Caps the new list at desiredUnfinishedJobN_; with a desired count of 0 no assignment is
@@ -217,11 +217,9 @@ namespace Communicator2
         //-- starting fetching info, start async transfer
         if (jobToReuse == null) {
 
-          Assignment assign = assignment;
-          JobStatus jobDescr = assign.jobStatus;
-          JobEdit job = new JobEdit(jobDescr, DateTime.Now);
-          job.isTypingJob = assign.isTypingJob;
-          job.isSTAT = assign.isSTAT;
+          JobEdit job = new JobEdit(assignment.jobStatus, DateTime.Now);
+          job.isTypingJob = assignment.isTypingJob;
+          job.isSTAT = assignment.isSTAT;
           // Fresh JobEdit is cleared of cached resources before its download is queued.
           job.discardCachedResources(); // remove M3 junk
           networkTransferManager_.addTransfer(new JobDownload(job), NetworkTransferPriority.normal);
