@@ -82,9 +82,9 @@ namespace AnyModalCds
 						XmlNode cur = contents.Item (j);
 						if (cur != null && cur.NodeType == XmlNodeType.Element) {
 							XmlElement curel = (XmlElement) cur;
-							Property g3 = PropertyTools.fromXml (curel);
-							if (g3 != null) {
-								props2.Add (g3);
+							Property member = PropertyTools.fromXml (curel);
+							if (member != null) {
+								props2.Add (member);
 								}
 							}
 						}
