@@ -2107,7 +2107,7 @@ namespace Communicator2 {
 			// deleteRightWordToolStripMenuItem
 			// 
 			this.deleteRightWordToolStripMenuItem.Name = "deleteRightWordToolStripMenuItem";
-			this.deleteRightWordToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.RButton | System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control;
+			this.deleteRightWordToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Delete;
 			this.deleteRightWordToolStripMenuItem.Size = new System.Drawing.Size(238, 22);
 			this.deleteRightWordToolStripMenuItem.Tag = "DeleteRightWord";
 			this.deleteRightWordToolStripMenuItem.Text = "Delete R&ight Word";
@@ -2142,7 +2142,7 @@ namespace Communicator2 {
 			// editorToolStripMenuItem
 			// 
 			this.editorToolStripMenuItem.Name = "editorToolStripMenuItem";
-			this.editorToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control;
+			this.editorToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.D0;
 			this.editorToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
 			this.editorToolStripMenuItem.Tag = "EditorView";
 			this.editorToolStripMenuItem.Text = "Editor";
@@ -2512,7 +2512,7 @@ namespace Communicator2 {
 			// rowBelowToolStripMenuItem
 			// 
 			this.rowBelowToolStripMenuItem.Name = "rowBelowToolStripMenuItem";
-			this.rowBelowToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.LButton | System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Shift;
+			this.rowBelowToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Insert;
 			this.rowBelowToolStripMenuItem.Size = new System.Drawing.Size(207, 22);
 			this.rowBelowToolStripMenuItem.Tag = "TableInsertRowBelow";
 			this.rowBelowToolStripMenuItem.Text = "Row &Below";
@@ -2527,7 +2527,7 @@ namespace Communicator2 {
 			// columnRightToolStripMenuItem
 			// 
 			this.columnRightToolStripMenuItem.Name = "columnRightToolStripMenuItem";
-			this.columnRightToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.LButton | System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control;
+			this.columnRightToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Insert;
 			this.columnRightToolStripMenuItem.Size = new System.Drawing.Size(207, 22);
 			this.columnRightToolStripMenuItem.Tag = "TableInsertColumnRight";
 			this.columnRightToolStripMenuItem.Text = "Column &Right";
