@@ -753,15 +753,15 @@ namespace Communicator2 {
 						updateNode=updateNode.PreviousSibling;
 					}
 					if (updateNode!=null) {
-						XmlAttribute attrib = cdaDoc.CreateAttribute("role");
-						attrib.Value = currentEditJob.isTypingJob ? "typing" : "editing";
-						updateNode.Attributes.Append(attrib);
-						XmlAttribute attrib2 = cdaDoc.CreateAttribute("isSTAT");
-						attrib2.Value = currentEditJob.isSTAT.ToString();
-						updateNode.Attributes.Append(attrib2);
-						XmlAttribute attrib3 = cdaDoc.CreateAttribute("clientApplication");
-						attrib3.Value = "WelreVan Workstation";
-						updateNode.Attributes.Append(attrib3);
+						XmlAttribute roleAttrib = cdaDoc.CreateAttribute("role");
+						roleAttrib.Value = currentEditJob.isTypingJob ? "typing" : "editing";
+						updateNode.Attributes.Append(roleAttrib);
+						XmlAttribute isStatAttrib = cdaDoc.CreateAttribute("isSTAT");
+						isStatAttrib.Value = currentEditJob.isSTAT.ToString();
+						updateNode.Attributes.Append(isStatAttrib);
+						XmlAttribute clientApplicationAttrib = cdaDoc.CreateAttribute("clientApplication");
+						clientApplicationAttrib.Value = "WelreVan Workstation";
+						updateNode.Attributes.Append(clientApplicationAttrib);
 					}
 				}
 
