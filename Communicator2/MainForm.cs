@@ -1275,9 +1275,9 @@ namespace Communicator2 {
 				cdsEditCtrl.AttachCaretToHighlight();
 			}
 		}
-		private void setOptimizedPlaybackSpeed(AnyModalEditCtrl2Lib.ICdsEditorCtrl cdsEditCtrl, bool flag) {
+		private void setOptimizedPlaybackSpeed(AnyModalEditCtrl2Lib.ICdsEditorCtrl cdsEditCtrl, bool optimized) {
 			// In optimized mode silence plays at 10x. Otherwise it plays at normal speed.
-			audioPlayer.SilenceSpeed = flag ? 10.0f : 1.0f;
+			audioPlayer.SilenceSpeed = optimized ? 10.0f : 1.0f;
 		}
 
 		#region event handlers
