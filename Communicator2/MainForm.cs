@@ -1408,15 +1408,15 @@ namespace Communicator2 {
 		#region get/set multiple audio streaming
 		private void jobEdit_audioStreamingCompleteEvent(object sender, EventArgs e) {
 			EventArgsInt intEvent = (EventArgsInt)e;
-			JobEdit jobEvent = (JobEdit)sender;
+			JobEdit jobEdit = (JobEdit)sender;
 			// Handlers stay attached to every job that was ever loaded. Events from a job that is
 			// no longer current are ignored.
-			if(jobEvent!=this.currentEditJob) {
+			if(jobEdit!=this.currentEditJob) {
 				return;
 			}
 
 			int segmentX = intEvent.val;
-			audioStreamingComplete(jobEvent, segmentX);
+			audioStreamingComplete(jobEdit, segmentX);
 		}
 		private void audioStreamingComplete(JobEdit jobEdit, int segmentX) {
 			int addendumsN = jobEdit.getAddendums().Length;
@@ -1431,14 +1431,14 @@ namespace Communicator2 {
 
 		private void jobEdit_audioStreamingStartedEvent(object sender, EventArgs e) {
 			EventArgsInt intEvent = (EventArgsInt)e;
-			JobEdit jobEvent = (JobEdit)sender;
+			JobEdit jobEdit = (JobEdit)sender;
 			// Same rule as the completion handler: events from a job that is no longer current are
 			// ignored.
-			if(jobEvent!=this.currentEditJob) {
+			if(jobEdit!=this.currentEditJob) {
 				return;
 			}
 			int segmentX = intEvent.val;
-			audioStreamingStarted(jobEvent, segmentX);
+			audioStreamingStarted(jobEdit, segmentX);
 		}
 		private void audioStreamingStarted(JobEdit jobEdit, int segmentX) {
 			ManagedIStream managedStream = new ManagedIStream(jobEdit.getAudioStream(segmentX));
