@@ -499,14 +499,12 @@ namespace Communicator2 {
 								if(!jobEdit.isAudioStreamingStarted(segmentX)) {
 									break;
 								}
-								EventHandler handler = new EventHandler(this.jobEdit_audioStreamingStartedEvent);
-								handler(jobEdit, new EventArgsInt(segmentX));
+								this.jobEdit_audioStreamingStartedEvent(jobEdit, new EventArgsInt(segmentX));
 
 								if(!jobEdit.isAudioStreamingComplete(segmentX)) {
 									break;
 								}
-								EventHandler handler2 = new EventHandler(this.jobEdit_audioStreamingCompleteEvent);
-								handler2(jobEdit, new EventArgsInt(segmentX));
+								this.jobEdit_audioStreamingCompleteEvent(jobEdit, new EventArgsInt(segmentX));
 							}
 						jobEdit.audioStreamingCompleteEvent += new EventHandler(this.jobEdit_audioStreamingCompleteEvent);
 						jobEdit.audioStreamingStartedEvent += new EventHandler(this.jobEdit_audioStreamingStartedEvent);
