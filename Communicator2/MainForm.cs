@@ -1645,21 +1645,21 @@ namespace Communicator2 {
 			// then moves forward one word at a time until the words match, ignoring case and . : ,
 			// ;
 			while(true) {
-				string[] nWords = getWords(selection.GetText());
-				while(nWords.Length<words.Length) {
+				string[] windowWords = getWords(selection.GetText());
+				while(windowWords.Length<words.Length) {
 					if(!selEnd.MoveToNextWordEnd()) {
 						return false;
 					}
-					nWords = getWords(selection.GetText());
+					windowWords = getWords(selection.GetText());
 				}
-				while(nWords.Length>words.Length) {
+				while(windowWords.Length>words.Length) {
 					if(!selEnd.MoveToPrevWordEnd()) {
 						return false;
 					}
-					nWords = getWords(selection.GetText());
+					windowWords = getWords(selection.GetText());
 				}
 			
-				if(isEqualIgnoringPunctAndCase(nWords, words)) {
+				if(isEqualIgnoringPunctAndCase(windowWords, words)) {
 					selection.Select();
 					return true;
 				}
