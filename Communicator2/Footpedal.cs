@@ -89,7 +89,7 @@ namespace Communicator2
 
 		public void removeListener(FootpedalListener listener) {
 			// Reference comparison, so only the registered instance can unregister itself.
-			if((object)listener_ == (object)listener) {
+			if(listener_ == listener) {
 				listener_ = null;
 			}
 		}

@@ -659,7 +659,7 @@ namespace Communicator2 {
 			string extensionStr = docModel.objectId.extension;
 			string content = docModel.content;
 
-			((ICdsEditorDocument)GetActiveDocumentObj()).SetDocumentModelAsXmlString(content, rootStr, extensionStr);
+			GetActiveDocumentObj().SetDocumentModelAsXmlString(content, rootStr, extensionStr);
 		}
 		#endregion documentModel
 
@@ -980,7 +980,7 @@ namespace Communicator2 {
 					cdsEditCtrl.GetVisibleSelection().OutdentSelection();
 				}
 				if(command.Key=="RewindToBegin" && command.IsEnabled) {
-					int pos = ((CdsEditorDocument)GetActiveDocumentObj()).GetPlaybackStart();
+					int pos = GetActiveDocumentObj().GetPlaybackStart();
 					audioPlayer.SetPlaybackPos(pos);
 				}
 				if(command.Key=="Rewind" && command.IsEnabled) {
