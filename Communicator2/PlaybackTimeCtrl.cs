@@ -38,23 +38,23 @@ namespace Communicator2
 
         /// <summary>
         /// Handlers are added and removed under a lock on this control; the raise in
-        /// playbackTimeSlider_posChanged reads h without taking that lock.
+        /// playbackTimeSlider_posChanged reads currentTimeChanged_ without taking that lock.
         /// </summary>
-        private EventHandler h;
+        private EventHandler currentTimeChanged_;
         public event EventHandler currentTimeChanged
         {
             add
             {
                 lock (this)
                 {
-                    h += value;
+                    currentTimeChanged_ += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    h -= value;
+                    currentTimeChanged_ -= value;
                 }
             }
         }
@@ -166,8 +166,8 @@ namespace Communicator2
         {
             // currentTimeChanged is raised only when the slider moves. setCurrentTime updates the
             // label itself.
-            if (h != null)
-                h(this, EventArgs.Empty);
+            if (currentTimeChanged_ != null)
+                currentTimeChanged_(this, EventArgs.Empty);
         }
     }
 }
