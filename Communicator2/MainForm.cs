@@ -180,12 +180,12 @@ namespace Communicator2 {
 			Color backgroundColor = SystemColors.Window;
 			// The window color is turned into a lowercase "#rrggbb" string. Example: R=240, G=240,
 			// B=255 gives "#f0f0ff".
-			string backgroundRgbaStr = "#" + toTwoDigitHexString(backgroundColor.R) +
+			string backgroundRgbStr = "#" + toTwoDigitHexString(backgroundColor.R) +
 				 toTwoDigitHexString(backgroundColor.G) +
 				 toTwoDigitHexString(backgroundColor.B);
 
-			this.cdsEditCtrl_.SetRenderStyle("div.contentEditor", "background", backgroundRgbaStr);
-			this.cdsEditCtrl_.SetRenderStyle("h3", "backgroundColor", backgroundRgbaStr);
+			this.cdsEditCtrl_.SetRenderStyle("div.contentEditor", "background", backgroundRgbStr);
+			this.cdsEditCtrl_.SetRenderStyle("h3", "backgroundColor", backgroundRgbStr);
 		}
 		private string toTwoDigitHexString(byte num) {
 			StringWriter writer = new StringWriter();
