@@ -787,9 +787,9 @@ namespace Communicator2 {
 			autoSave_.stop();
 			autoSave_.saveSnapshot(); // just to be sure
 
-			CdsDocumentSet cdsDocData = currentEditJob.getOrigDocumentSet();
+			CdsDocumentSet origDocSet = currentEditJob.getOrigDocumentSet();
 			CdsDocumentSet cdsDocSet = new CdsDocumentSet();
-			cdsDocSet.jobId = cdsDocData.jobId;
+			cdsDocSet.jobId = origDocSet.jobId;
 			cdsDocSet.documents = new CdsDocument[cdaXml.Length];
 
 			for(int docX=0; docX!=cdsDocSet.documents.Length; ++docX) {
