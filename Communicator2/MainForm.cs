@@ -180,12 +180,12 @@ namespace Communicator2 {
 			Color backgroundColor = SystemColors.Window;
 			// The window color is turned into a lowercase "#rrggbb" string. Example: R=240, G=240,
 			// B=255 gives "#f0f0ff".
-			string backgroundRgbaStr = "#" + toTwoDigitHexString(backgroundColor.R) +
+			string backgroundRgbStr = "#" + toTwoDigitHexString(backgroundColor.R) +
 				 toTwoDigitHexString(backgroundColor.G) +
 				 toTwoDigitHexString(backgroundColor.B);
 
-			this.cdsEditCtrl_.SetRenderStyle("div.contentEditor", "background", backgroundRgbaStr);
-			this.cdsEditCtrl_.SetRenderStyle("h3", "backgroundColor", backgroundRgbaStr);
+			this.cdsEditCtrl_.SetRenderStyle("div.contentEditor", "background", backgroundRgbStr);
+			this.cdsEditCtrl_.SetRenderStyle("h3", "backgroundColor", backgroundRgbStr);
 		}
 		private string toTwoDigitHexString(byte num) {
 			StringWriter writer = new StringWriter();
@@ -499,14 +499,12 @@ namespace Communicator2 {
 								if(!jobEdit.isAudioStreamingStarted(segmentX)) {
 									break;
 								}
-								EventHandler handler = new EventHandler(this.jobEdit_audioStreamingStartedEvent);
-								handler(jobEdit, new EventArgsInt(segmentX));
+								this.jobEdit_audioStreamingStartedEvent(jobEdit, new EventArgsInt(segmentX));
 
 								if(!jobEdit.isAudioStreamingComplete(segmentX)) {
 									break;
 								}
-								EventHandler handler2 = new EventHandler(this.jobEdit_audioStreamingCompleteEvent);
-								handler2(jobEdit, new EventArgsInt(segmentX));
+								this.jobEdit_audioStreamingCompleteEvent(jobEdit, new EventArgsInt(segmentX));
 							}
 						jobEdit.audioStreamingCompleteEvent += new EventHandler(this.jobEdit_audioStreamingCompleteEvent);
 						jobEdit.audioStreamingStartedEvent += new EventHandler(this.jobEdit_audioStreamingStartedEvent);
@@ -661,7 +659,7 @@ namespace Communicator2 {
 			string extensionStr = docModel.objectId.extension;
 			string content = docModel.content;
 
-			((ICdsEditorDocument)GetActiveDocumentObj()).SetDocumentModelAsXmlString(content, rootStr, extensionStr);
+			GetActiveDocumentObj().SetDocumentModelAsXmlString(content, rootStr, extensionStr);
 		}
 		#endregion documentModel
 
@@ -753,15 +751,15 @@ namespace Communicator2 {
 						updateNode=updateNode.PreviousSibling;
 					}
 					if (updateNode!=null) {
-						XmlAttribute attrib = cdaDoc.CreateAttribute("role");
-						attrib.Value = currentEditJob.isTypingJob ? "typing" : "editing";
-						updateNode.Attributes.Append(attrib);
-						XmlAttribute attrib2 = cdaDoc.CreateAttribute("isSTAT");
-						attrib2.Value = currentEditJob.isSTAT.ToString();
-						updateNode.Attributes.Append(attrib2);
-						XmlAttribute attrib3 = cdaDoc.CreateAttribute("clientApplication");
-						attrib3.Value = "WelreVan Workstation";
-						updateNode.Attributes.Append(attrib3);
+						XmlAttribute roleAttrib = cdaDoc.CreateAttribute("role");
+						roleAttrib.Value = currentEditJob.isTypingJob ? "typing" : "editing";
+						updateNode.Attributes.Append(roleAttrib);
+						XmlAttribute isStatAttrib = cdaDoc.CreateAttribute("isSTAT");
+						isStatAttrib.Value = currentEditJob.isSTAT.ToString();
+						updateNode.Attributes.Append(isStatAttrib);
+						XmlAttribute clientApplicationAttrib = cdaDoc.CreateAttribute("clientApplication");
+						clientApplicationAttrib.Value = "WelreVan Workstation";
+						updateNode.Attributes.Append(clientApplicationAttrib);
 					}
 				}
 
@@ -789,9 +787,9 @@ namespace Communicator2 {
 			autoSave_.stop();
 			autoSave_.saveSnapshot(); // just to be sure
 
-			CdsDocumentSet cdsDocData = currentEditJob.getOrigDocumentSet();
+			CdsDocumentSet origDocSet = currentEditJob.getOrigDocumentSet();
 			CdsDocumentSet cdsDocSet = new CdsDocumentSet();
-			cdsDocSet.jobId = cdsDocData.jobId;
+			cdsDocSet.jobId = origDocSet.jobId;
 			cdsDocSet.documents = new CdsDocument[cdaXml.Length];
 
 			for(int docX=0; docX!=cdsDocSet.documents.Length; ++docX) {
@@ -982,7 +980,7 @@ namespace Communicator2 {
 					cdsEditCtrl.GetVisibleSelection().OutdentSelection();
 				}
 				if(command.Key=="RewindToBegin" && command.IsEnabled) {
-					int pos = ((CdsEditorDocument)GetActiveDocumentObj()).GetPlaybackStart();
+					int pos = GetActiveDocumentObj().GetPlaybackStart();
 					audioPlayer.SetPlaybackPos(pos);
 				}
 				if(command.Key=="Rewind" && command.IsEnabled) {
@@ -1275,9 +1273,9 @@ namespace Communicator2 {
 				cdsEditCtrl.AttachCaretToHighlight();
 			}
 		}
-		private void setOptimizedPlaybackSpeed(AnyModalEditCtrl2Lib.ICdsEditorCtrl cdsEditCtrl, bool flag) {
+		private void setOptimizedPlaybackSpeed(AnyModalEditCtrl2Lib.ICdsEditorCtrl cdsEditCtrl, bool optimized) {
 			// In optimized mode silence plays at 10x. Otherwise it plays at normal speed.
-			audioPlayer.SilenceSpeed = flag ? 10.0f : 1.0f;
+			audioPlayer.SilenceSpeed = optimized ? 10.0f : 1.0f;
 		}
 
 		#region event handlers
@@ -1408,15 +1406,15 @@ namespace Communicator2 {
 		#region get/set multiple audio streaming
 		private void jobEdit_audioStreamingCompleteEvent(object sender, EventArgs e) {
 			EventArgsInt intEvent = (EventArgsInt)e;
-			JobEdit jobEvent = (JobEdit)sender;
+			JobEdit jobEdit = (JobEdit)sender;
 			// Handlers stay attached to every job that was ever loaded. Events from a job that is
 			// no longer current are ignored.
-			if(jobEvent!=this.currentEditJob) {
+			if(jobEdit!=this.currentEditJob) {
 				return;
 			}
 
 			int segmentX = intEvent.val;
-			audioStreamingComplete(jobEvent, segmentX);
+			audioStreamingComplete(jobEdit, segmentX);
 		}
 		private void audioStreamingComplete(JobEdit jobEdit, int segmentX) {
 			int addendumsN = jobEdit.getAddendums().Length;
@@ -1431,14 +1429,14 @@ namespace Communicator2 {
 
 		private void jobEdit_audioStreamingStartedEvent(object sender, EventArgs e) {
 			EventArgsInt intEvent = (EventArgsInt)e;
-			JobEdit jobEvent = (JobEdit)sender;
+			JobEdit jobEdit = (JobEdit)sender;
 			// Same rule as the completion handler: events from a job that is no longer current are
 			// ignored.
-			if(jobEvent!=this.currentEditJob) {
+			if(jobEdit!=this.currentEditJob) {
 				return;
 			}
 			int segmentX = intEvent.val;
-			audioStreamingStarted(jobEvent, segmentX);
+			audioStreamingStarted(jobEdit, segmentX);
 		}
 		private void audioStreamingStarted(JobEdit jobEdit, int segmentX) {
 			ManagedIStream managedStream = new ManagedIStream(jobEdit.getAudioStream(segmentX));
@@ -1647,21 +1645,21 @@ namespace Communicator2 {
 			// then moves forward one word at a time until the words match, ignoring case and . : ,
 			// ;
 			while(true) {
-				string[] nWords = getWords(selection.GetText());
-				while(nWords.Length<words.Length) {
+				string[] windowWords = getWords(selection.GetText());
+				while(windowWords.Length<words.Length) {
 					if(!selEnd.MoveToNextWordEnd()) {
 						return false;
 					}
-					nWords = getWords(selection.GetText());
+					windowWords = getWords(selection.GetText());
 				}
-				while(nWords.Length>words.Length) {
+				while(windowWords.Length>words.Length) {
 					if(!selEnd.MoveToPrevWordEnd()) {
 						return false;
 					}
-					nWords = getWords(selection.GetText());
+					windowWords = getWords(selection.GetText());
 				}
 			
-				if(isEqualIgnoringPunctAndCase(nWords, words)) {
+				if(isEqualIgnoringPunctAndCase(windowWords, words)) {
 					selection.Select();
 					return true;
 				}
@@ -2107,7 +2105,7 @@ namespace Communicator2 {
 			// deleteRightWordToolStripMenuItem
 			// 
 			this.deleteRightWordToolStripMenuItem.Name = "deleteRightWordToolStripMenuItem";
-			this.deleteRightWordToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.RButton | System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control;
+			this.deleteRightWordToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Delete;
 			this.deleteRightWordToolStripMenuItem.Size = new System.Drawing.Size(238, 22);
 			this.deleteRightWordToolStripMenuItem.Tag = "DeleteRightWord";
 			this.deleteRightWordToolStripMenuItem.Text = "Delete R&ight Word";
@@ -2142,7 +2140,7 @@ namespace Communicator2 {
 			// editorToolStripMenuItem
 			// 
 			this.editorToolStripMenuItem.Name = "editorToolStripMenuItem";
-			this.editorToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control;
+			this.editorToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.D0;
 			this.editorToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
 			this.editorToolStripMenuItem.Tag = "EditorView";
 			this.editorToolStripMenuItem.Text = "Editor";
@@ -2512,7 +2510,7 @@ namespace Communicator2 {
 			// rowBelowToolStripMenuItem
 			// 
 			this.rowBelowToolStripMenuItem.Name = "rowBelowToolStripMenuItem";
-			this.rowBelowToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.LButton | System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Shift;
+			this.rowBelowToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Insert;
 			this.rowBelowToolStripMenuItem.Size = new System.Drawing.Size(207, 22);
 			this.rowBelowToolStripMenuItem.Tag = "TableInsertRowBelow";
 			this.rowBelowToolStripMenuItem.Text = "Row &Below";
@@ -2527,7 +2525,7 @@ namespace Communicator2 {
 			// columnRightToolStripMenuItem
 			// 
 			this.columnRightToolStripMenuItem.Name = "columnRightToolStripMenuItem";
-			this.columnRightToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.LButton | System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.Back | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control;
+			this.columnRightToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Insert;
 			this.columnRightToolStripMenuItem.Size = new System.Drawing.Size(207, 22);
 			this.columnRightToolStripMenuItem.Tag = "TableInsertColumnRight";
 			this.columnRightToolStripMenuItem.Text = "Column &Right";
