@@ -63,8 +63,7 @@ namespace DradaTec
 		
 		public XmlNode getNormalContent(string contentAccessKey)
 		{
-			string qn = (string)contentAccessKey;
-			ZipEntry zipEntry = (ZipEntry)normalName2zipEntry_[qn];
+			ZipEntry zipEntry = (ZipEntry)normalName2zipEntry_[contentAccessKey];
 			Stream stream = zipFile_.GetInputStream(zipEntry);
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
