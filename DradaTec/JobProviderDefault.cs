@@ -150,8 +150,7 @@ namespace DradaTec
 		{
 			string jobId = ObjectIdTools.toString(jobId_);
 			Logging.writeLogLine("calling verifyAssignment(" + getTranscriberObjectId() + ", " + jobId + ", " + isLastTestBeforeSubmit + ")");
-			bool state = workflowService.verifyAssignment(getTranscriberObjectId(), jobId, isLastTestBeforeSubmit);
-			return state;
+			return workflowService.verifyAssignment(getTranscriberObjectId(), jobId, isLastTestBeforeSubmit);
 		}
 
         /// <summary>
