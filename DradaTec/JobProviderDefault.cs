@@ -167,7 +167,7 @@ namespace DradaTec
 			    keyArray[n] = key;
 			    ++n;
 		    }
-            Logging.writeLogLine("calling final rejectAssignments(" + getTranscriberObjectId() + ", " + toStringArray(keyArray) + ")");
+            Logging.writeLogLine("calling final rejectAssignments(" + getTranscriberObjectId() + ", " + arrayToString(keyArray) + ")");
 		    workflowService.rejectAssignments(getTranscriberObjectId(), keyArray);
 		}
 
@@ -179,7 +179,7 @@ namespace DradaTec
 			return true;
 		}
 
-		private static string toStringArray(object[] array)
+		private static string arrayToString(object[] array)
 		{
 			string result = "[";
 			bool first = true;
