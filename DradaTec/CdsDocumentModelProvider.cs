@@ -32,13 +32,13 @@ namespace DradaTec {
       // The repository id is only looked up after the checksum call works. The checksum is stored
       // with it so the cache can tell if its entries are stale.
       if (areDMsCachable) {
-				bool haveGotDmId=false;
+				bool haveGotCheckSum=false;
 				int checkSum=0;
 				try {
 					Logging.writeLogLine("calling docModelService.getCheckSum");
 					checkSum=docModelService.getCheckSum(documentId);
 					Logging.writeLogLine("returned from docModelService.getCheckSum");
-					haveGotDmId=true;
+					haveGotCheckSum=true;
 				} catch (Exception e) {
 					// A SAX fault from the server means it does not support checksums. The
 					// provider then switches to loading without the cache from now on. Any other
@@ -50,7 +50,7 @@ namespace DradaTec {
 					areDMsCachable=false;
 				}
 
-				if (haveGotDmId) {
+				if (haveGotCheckSum) {
 					try {
 						dmRepositoryId=docModelService.getObjectId(documentId);
 						if (dmRepositoryId!=null)
