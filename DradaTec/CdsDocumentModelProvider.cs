@@ -88,8 +88,7 @@ namespace DradaTec {
     }
 
     private void load_2_10_DocModels(WSDocumentModelRepositoryImplService docModelService, ObjectId dmRepositoryId, ObjectId documentId, string jobLocationId, string jobWorkTypeId, DocumentModels result) {
-      ObjectId testDocId=documentId;
-      CodedValue [] availableWorktypes=docModelService.listAvailableWorktypes(testDocId);
+      CodedValue [] availableWorktypes=docModelService.listAvailableWorktypes(documentId);
 
       if (availableWorktypes==null)
         return;
@@ -110,7 +109,7 @@ namespace DradaTec {
           if (jobLocationId!=null && worktypeLocationId!=jobLocationId)
             continue;
 
-          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, testDocId, worktype);
+          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, documentId, worktype);
 
           if (dm==null) {
             Logging.writeLogLine("getMatchingCompleteModel returned null, ignoring DM");
@@ -129,7 +128,7 @@ namespace DradaTec {
             result.selectedModel=dm;
 
         } else {
-          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, testDocId, worktype);
+          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, documentId, worktype);
           if (dm==null) {
             Logging.writeLogLine("getMatchingCompleteModel returned null, ignoring DM");
             continue;
