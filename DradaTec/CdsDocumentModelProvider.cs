@@ -199,11 +199,11 @@ namespace DradaTec {
     }
 
     private static string splitUnderscore(string mangledLocationAndWorktype, int zeroOrOne) {
-      string [] a=mangledLocationAndWorktype.Split('_');
-      if (a.Length!=2)
+      string [] locationAndWorktype=mangledLocationAndWorktype.Split('_');
+      if (locationAndWorktype.Length!=2)
         return null;
       else
-        return a[zeroOrOne];
+        return locationAndWorktype[zeroOrOne];
     }
 
     public WSDocumentModelRepositoryImplService getDocumentModelRepository() {
