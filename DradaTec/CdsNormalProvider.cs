@@ -24,7 +24,7 @@ namespace DradaTec
 		{
 			BundleDescriptor[] bundleDescriptors = null;
 			string message;
-			bool messageIsOk, messageIsOk2;
+			bool isSAXException, isServiceMissing;
 			try
 			{
 				// Requires setCredentials to have run first, since serverAccess_ is only set
@@ -37,13 +37,13 @@ namespace DradaTec
 				Logging.writeLogLine(e);
 				message = e.Message;
 				// SoapException thrown when the version of CDS is too old to have the new web services
-				messageIsOk = message.StartsWith("org.xml.sax.SAXException");
+				isSAXException = message.StartsWith("org.xml.sax.SAXException");
 				// SoapException thrown when the version of CDS is new enough to have the new web services but
 				// the CDE doesn't have the one named "NormalTextRepository", which will be the case for English.
-				messageIsOk2 = message.StartsWith("java.lang.Exception: Service")
+				isServiceMissing = message.StartsWith("java.lang.Exception: Service")
 						&& ((message.IndexOf("does not exist") != -1));
 
-				if (!messageIsOk && !messageIsOk2)
+				if (!isSAXException && !isServiceMissing)
 				{
 					// Rethrows any other SOAP failure; only the two known "service unavailable"
 					// messages lead to the local fallback.
