@@ -32,11 +32,11 @@ namespace DradaTec
             {
                 Logging.writeLogLine(e);
                 bool isSAXException = e.Message.StartsWith("org.xml.sax.SAXException");
-                bool isBackEndServer = e.Message.StartsWith("java.lang.Exception: Service") && e.Message.IndexOf("does not exist") != -1;
+                bool isServiceMissing = e.Message.StartsWith("java.lang.Exception: Service") && e.Message.IndexOf("does not exist") != -1;
                 // A SAX fault, or a fault reporting that the back-end service does not exist,
                 // leaves bundles null and selects the local-folder fallback; any other fault is
                 // thrown again.
-                if (!isSAXException && !isBackEndServer) // allow fail, SAX exception happens if no bundles on server but response is bad XML
+                if (!isSAXException && !isServiceMissing) // allow fail, SAX exception happens if no bundles on server but response is bad XML
                 {
                     throw e;
                 }
