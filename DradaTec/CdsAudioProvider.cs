@@ -16,10 +16,10 @@ namespace DradaTec {
     Stream AudioProvider.getAudio(ObjectId jobId) {
       // The end point is worked out once per provider and then cached for later jobs.
       if (audioDownloadEndPoint_==null) {
-				string usex=System.Configuration.ConfigurationSettings.AppSettings["CdsAudioProvider.getAudioDownloadEndPoint"];
+				string askServerSetting=System.Configuration.ConfigurationSettings.AppSettings["CdsAudioProvider.getAudioDownloadEndPoint"];
 				// A missing setting counts as "yes", so the server is asked unless the setting is
 				// set to some other value.
-				if ((usex==null) || (usex=="yes") ) {
+				if ((askServerSetting==null) || (askServerSetting=="yes") ) {
 					try {
 						audioDownloadEndPoint_=serverAccess_.getWorkflowService().getAudioDownloadEndPoint();
 					} catch (System.Exception e) {
