@@ -139,13 +139,13 @@ namespace DradaTec {
 				downloadStream_=downloadResponse_.GetResponseStream();
 			}
 
-			int l=0;
+			int readLength=0;
 			try {
-				l=downloadStream_.Read(buf, 0, buf.Length);
+				readLength=downloadStream_.Read(buf, 0, buf.Length);
 				// One read of zero is tried again once before it is taken as the end of the
 				// stream.
-				if (l==0)
-					l=downloadStream_.Read(buf, 0, buf.Length);
+				if (readLength==0)
+					readLength=downloadStream_.Read(buf, 0, buf.Length);
 			} catch (Exception e) {
 				lock(this) {
 					// A read that fails after the stream was closed is ignored, with no error.
@@ -158,7 +158,7 @@ namespace DradaTec {
 				throw e;
 			}
 
-			if (l==0) {
+			if (readLength==0) {
 				// The complete flag is set before the final write, which writes nothing, and the
 				// signal wakes any waiting readers.
 				isDownloadComplete_=true;
@@ -166,7 +166,7 @@ namespace DradaTec {
 			}
 
 			lock(this) {
-				memoryStream_.Write(buf, 0, l);
+				memoryStream_.Write(buf, 0, readLength);
 				moreDataArrivedSignal_.Set(); // wake up reads
 			}
 		}
