@@ -50,16 +50,16 @@ namespace DradaTec
 		/// Copies every entity from the reader; the writer's disposal closes the gzip stream and
 		/// outputStream.
 		/// </summary>
-		public static void writeFastAccessStream(Stream outputStream, RelatedEntityReader inputStream)
+		public static void writeFastAccessStream(Stream outputStream, RelatedEntityReader entityReader)
 		{
 			using (TextWriter writer = new StreamWriter(new GZipOutputStream(outputStream), Encoding.UTF8))
 			{
 				while (true)
 				{
-					RelatedEntityFields fields = inputStream.getEntity();
+					RelatedEntityFields fields = entityReader.getEntity();
 					if (fields == null) break;
 					writeNextLine(writer, fields);
-					inputStream.nextEntity();
+					entityReader.nextEntity();
 				}
 			}
 		}
