@@ -124,14 +124,14 @@ namespace DradaTec
 				// The key attribute is set only on a newly created element.
 				customProperty = cdaDocument.CreateElement("mm:property", Util.MM_NAMESPACE);
 				customerAdt.AppendChild(customProperty);
-				XmlAttribute attribute = cdaDocument.CreateAttribute("key");
-				attribute.InnerText = "sampleProperty2";
-				customProperty.Attributes.SetNamedItem(attribute);
+				XmlAttribute keyAttribute = cdaDocument.CreateAttribute("key");
+				keyAttribute.InnerText = "sampleProperty2";
+				customProperty.Attributes.SetNamedItem(keyAttribute);
 			}
 			// The value attribute is replaced on every save with the current text box contents.
-			XmlAttribute attribute2 = cdaDocument.CreateAttribute("value");
-			attribute2.InnerText = samplePropertyTextBox.Text;
-			customProperty.Attributes.SetNamedItem(attribute2);
+			XmlAttribute valueAttribute = cdaDocument.CreateAttribute("value");
+			valueAttribute.InnerText = samplePropertyTextBox.Text;
+			customProperty.Attributes.SetNamedItem(valueAttribute);
 		}
 
 		/// <summary>
