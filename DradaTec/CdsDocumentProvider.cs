@@ -21,15 +21,15 @@ namespace DradaTec
 
         CdsDocumentSet DocumentProvider.getEditingDocument(ObjectId jobId)
         {
-            JobControl cds = serverAccess_.getJobControl();
+            JobControl jobControl = serverAccess_.getJobControl();
             // A null second argument is passed for both editing and typing documents.
-            return cds.getEditingDocument(jobId, null);
+            return jobControl.getEditingDocument(jobId, null);
         }
 
         CdsDocumentSet DocumentProvider.getTypingDocument(ObjectId jobId)
         {
-            JobControl cds = serverAccess_.getJobControl();
-            return cds.getTypingDocument(jobId, null);
+            JobControl jobControl = serverAccess_.getJobControl();
+            return jobControl.getTypingDocument(jobId, null);
         }
     }
 }
