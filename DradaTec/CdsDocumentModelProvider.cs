@@ -32,13 +32,13 @@ namespace DradaTec {
       // The repository id is only looked up after the checksum call works. The checksum is stored
       // with it so the cache can tell if its entries are stale.
       if (areDMsCachable) {
-				bool haveGotDmId=false;
+				bool haveGotCheckSum=false;
 				int checkSum=0;
 				try {
 					Logging.writeLogLine("calling docModelService.getCheckSum");
 					checkSum=docModelService.getCheckSum(documentId);
 					Logging.writeLogLine("returned from docModelService.getCheckSum");
-					haveGotDmId=true;
+					haveGotCheckSum=true;
 				} catch (Exception e) {
 					// A SAX fault from the server means it does not support checksums. The
 					// provider then switches to loading without the cache from now on. Any other
@@ -50,7 +50,7 @@ namespace DradaTec {
 					areDMsCachable=false;
 				}
 
-				if (haveGotDmId) {
+				if (haveGotCheckSum) {
 					try {
 						dmRepositoryId=docModelService.getObjectId(documentId);
 						if (dmRepositoryId!=null)
@@ -88,8 +88,7 @@ namespace DradaTec {
     }
 
     private void load_2_10_DocModels(WSDocumentModelRepositoryImplService docModelService, ObjectId dmRepositoryId, ObjectId documentId, string jobLocationId, string jobWorkTypeId, DocumentModels result) {
-      ObjectId testDocId=documentId;
-      CodedValue [] availableWorktypes=docModelService.listAvailableWorktypes(testDocId);
+      CodedValue [] availableWorktypes=docModelService.listAvailableWorktypes(documentId);
 
       if (availableWorktypes==null)
         return;
@@ -110,7 +109,7 @@ namespace DradaTec {
           if (jobLocationId!=null && worktypeLocationId!=jobLocationId)
             continue;
 
-          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, testDocId, worktype);
+          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, documentId, worktype);
 
           if (dm==null) {
             Logging.writeLogLine("getMatchingCompleteModel returned null, ignoring DM");
@@ -129,7 +128,7 @@ namespace DradaTec {
             result.selectedModel=dm;
 
         } else {
-          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, testDocId, worktype);
+          DocumentModel dm=getMatchingCompleteModel(docModelService, dmRepositoryId, documentId, worktype);
           if (dm==null) {
             Logging.writeLogLine("getMatchingCompleteModel returned null, ignoring DM");
             continue;
@@ -200,11 +199,11 @@ namespace DradaTec {
     }
 
     private static string splitUnderscore(string mangledLocationAndWorktype, int zeroOrOne) {
-      string [] a=mangledLocationAndWorktype.Split('_');
-      if (a.Length!=2)
+      string [] locationAndWorktype=mangledLocationAndWorktype.Split('_');
+      if (locationAndWorktype.Length!=2)
         return null;
       else
-        return a[zeroOrOne];
+        return locationAndWorktype[zeroOrOne];
     }
 
     public WSDocumentModelRepositoryImplService getDocumentModelRepository() {

@@ -150,8 +150,7 @@ namespace DradaTec
 		{
 			string jobId = ObjectIdTools.toString(jobId_);
 			Logging.writeLogLine("calling verifyAssignment(" + getTranscriberObjectId() + ", " + jobId + ", " + isLastTestBeforeSubmit + ")");
-			bool state = workflowService.verifyAssignment(getTranscriberObjectId(), jobId, isLastTestBeforeSubmit);
-			return state;
+			return workflowService.verifyAssignment(getTranscriberObjectId(), jobId, isLastTestBeforeSubmit);
 		}
 
         /// <summary>
@@ -168,7 +167,7 @@ namespace DradaTec
 			    keyArray[n] = key;
 			    ++n;
 		    }
-            Logging.writeLogLine("calling final rejectAssignments(" + getTranscriberObjectId() + ", " + toStringArray(keyArray) + ")");
+            Logging.writeLogLine("calling final rejectAssignments(" + getTranscriberObjectId() + ", " + arrayToString(keyArray) + ")");
 		    workflowService.rejectAssignments(getTranscriberObjectId(), keyArray);
 		}
 
@@ -180,7 +179,7 @@ namespace DradaTec
 			return true;
 		}
 
-		private static string toStringArray(object[] array)
+		private static string arrayToString(object[] array)
 		{
 			string result = "[";
 			bool first = true;
