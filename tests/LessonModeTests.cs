@@ -549,6 +549,13 @@ namespace Tests
             {
                 file("commandSubmit_Click");
                 Assert.Contains("her blood pressure. zebra</text>", File.ReadAllText(jobs_ + "lesson1.edited.xml"));
+                // The editor emptied by Submit takes keys and changes nothing; the next lesson takes them.
+                press(view, Keys.Q, 'q');
+                press(view, Keys.Back, '\b');
+                Assert.Equal("", view.Text);
+                openLesson();
+                press(view, Keys.Q, 'q');
+                Assert.StartsWith("q", view.Text);
             }
             finally
             {

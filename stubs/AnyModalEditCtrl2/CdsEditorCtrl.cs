@@ -222,7 +222,7 @@ namespace AnyModalEditCtrl2Lib
 		}
 		/// <summary>
 		/// A copy of the visible selection; its pointers move it, and Select makes it visible.
-		/// Without a document it is in an empty one.
+		/// Without a document it is in an empty one, which takes no edits.
 		/// </summary>
 		public ITextRange GetVisibleSelection() {
 			EditorDocument doc = documents_.Count==0 ? new EditorDocument(new XmlDocument(), this) : visibleDocument();

@@ -132,9 +132,12 @@ namespace AnyModalEditCtrl2Lib
 		}
 		/// <summary>
 		/// Replaces the range's text; the range then holds the new text, and becomes the visible
-		/// selection.
+		/// selection. Without a document there is nothing to edit.
 		/// </summary>
 		private void replace(string text, bool selectText) {
+			if(doc_.xml_.DocumentElement==null) {
+				return;
+			}
 			int begin = first();
 			ctrl_.change(doc_);
 			doc_.replace(begin, last(), text);
